@@ -9,6 +9,7 @@ public class avatarscript : MonoBehaviour {
     public float mouseSens;
 
     float clicktime;
+    Vector3 presspos;
     float doubleclicktime;
     bool isdoubleclick;
     const float maxscale=1.0f;
@@ -73,6 +74,7 @@ public class avatarscript : MonoBehaviour {
 					isdoubleclick=true;
 				}
 				clicktime = Time.time;
+				presspos = Input.mousePosition;
 				
 				if(!myclick.anyrequester)
 				{
@@ -173,6 +175,14 @@ public class avatarscript : MonoBehaviour {
 						}
 					}
 				}
+			}
+			//PRESSIONE LUNGA SULLA SELEZIONE: FINITURE O VARIANTI
+			if(Input.GetMouseButton(0) && (Time.time - clicktime) > 1.0f && (Input.mousePosition - presspos).magnitude < 10 && (myclick.ismatchangeable || myclick.isvariantable) && !myclick.anyrequester && !myclick.IsInGuiVirtual())
+			{
+				myclick.changemat = true;
+				myclick.longpressicon.SetActive(true);
+				Camera.main.gameObject.AddComponent<GUILayer>();
+				myclick.SetSelector(myclick.ismatchangeable ? "changemat" : "variants");
 			}
 		}
 		if((myclick.navmode==3 && Input.GetMouseButtonDown(0) || myclick.navmode==1 && isdoubleclick) && !myclick.activejoystick && !myclick.IsInGuiVirtual() && !myclick.anyrequester && !myclick.vrmode)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using UnityEngine.UI;
 using SimpleJSON;
 using CodeStage.AdvancedFPSCounter;
 
@@ -133,13 +132,13 @@ public partial class click : MonoBehaviour {
 					isloggedin = false;
 					if(userdata["enabled"].Value!="0")
 					{
-						SetHUD(Loc["99"] as string,8);
+						SetHUD((string)Loc["99"],8);
 						yield return StartCoroutine(disableaccount());
 						yield return StartCoroutine(sendverificationmail(false));
 					}
 					else
 					{
-						SetHUD(Loc["100"] as string,8);
+						SetHUD((string)Loc["100"],8);
 						if(!verificationsent)
 						{
 							yield return StartCoroutine(sendverificationmail(false));
@@ -150,7 +149,7 @@ public partial class click : MonoBehaviour {
 			}
 			else
 			{
-				SetHUD(Loc["101"] as string,8);
+				SetHUD((string)Loc["101"],8);
 			}
 			
 		}
@@ -419,20 +418,20 @@ public partial class click : MonoBehaviour {
 				{
 					if(userdata["enabled"].Value!="0")
 					{
-						wronglogin = Loc["59"] as string;
+						wronglogin = (string)Loc["59"];
 						yield return StartCoroutine(disableaccount());
 					}
 					else
 					{
 						resendemail = true;
-						wronglogin = Loc["122"] as string;
+						wronglogin = (string)Loc["122"];
 					}
 					
 				}
 			}
 			else
 			{
-				wronglogin = Loc["123"] as string;
+				wronglogin = (string)Loc["123"];
 			}
 		}
 		else
@@ -502,11 +501,11 @@ public partial class click : MonoBehaviour {
 				yield return StartCoroutine(getuserinfoandlogin());
 				
 				
-				DisplayMessage(Loc["89"] as string,Loc["88"] as string);
+				DisplayMessage((string)Loc["89"],(string)Loc["88"]);
 			}
 			else
 			{
-				wronglogin = Loc["90"] as string;
+				wronglogin = (string)Loc["90"];
 				movefocus = true;
 				username2 = string.Empty;
 			}
@@ -538,7 +537,7 @@ public partial class click : MonoBehaviour {
 				
 				if(display)
 				{
-					DisplayMessage(Loc["103"] as string,Loc["102"] as string);
+					DisplayMessage((string)Loc["103"],(string)Loc["102"]);
 				}
 			}
 			else
@@ -567,7 +566,7 @@ public partial class click : MonoBehaviour {
 			}
 			else
 			{
-				DisplayWWWError(Loc["86"] as string);
+				DisplayWWWError((string)Loc["86"]);
 			}
 		}	
 		else

@@ -1,10 +1,7 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System;
 using SimpleJSON;
 using Vectrosity;
-using Google.ProtocolBuffers;
-using UnityStandardAssets.CinematicEffects;
 
 public partial class click : MonoBehaviour
 {   

@@ -1,9 +1,7 @@
 using UnityEngine;
 
-using Google.ProtocolBuffers;
 using Vectrosity;
 
-	using UnityEngine.UI;
 public partial class click : MonoBehaviour {
 
 	//wall functions

@@ -1,12 +1,8 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using UnityEngine.Networking;
-using Google.ProtocolBuffers;
 using System.Collections;
 using System.Collections.Generic;
-using DevionGames;
 using System.Linq;
 using SimpleJSON;
 using System.Security.Cryptography;

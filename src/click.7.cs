@@ -1,11 +1,9 @@
-using Google.ProtocolBuffers;
 using SimpleJSON;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class click : MonoBehaviour
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.IO;
-using UnityEngine.UI;
 using System.Linq;
 using System.Text;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -13,7 +12,6 @@ using SevenZip.Compression;
 using System.Security.Cryptography;
 
 using Vectrosity;
-using Google.ProtocolBuffers;
 using SimpleJSON;
 
 public partial class click : MonoBehaviour

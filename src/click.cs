@@ -3,14 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-using Google.ProtocolBuffers;
-using cont = ModelProt.ModelDataDef.Container;
-using Buil = ModelProt.ModelDataDef.Container.Builder;
-using obj  = ModelProt.ModelDataDef.Container.Object;
-using objB = ModelProt.ModelDataDef.Container.Object.Builder;
-using lT   = ModelProt.ModelDataDef.Container.Troom.Builder;
-using mess = Message.MessageDef.Message;
-using messB= Message.MessageDef.Message.Builder;
 
 using JSON = SimpleJSON.JSON;
 using JSONNode = SimpleJSON.JSONNode;

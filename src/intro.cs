@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 public class intro : MonoBehaviour {
@@ -68,7 +67,7 @@ public class intro : MonoBehaviour {
 			startload = true;
 			SceneManager.LoadScene("Viewer");
 		}
-		myclick = GameObject.Find("MainObject").GetComponent<click>();
-		StartCoroutine(myclick.RealWakeupFromURL(data));
+		PlayerPrefs.SetString("url", data);	// click.Awake lo legge nella scena Viewer
+		PlayerPrefs.Save();
 	}
 }
