@@ -108,7 +108,7 @@ public partial class click : MonoBehaviour
 	// Status of Gallery list
 	public bool filelistloaded;
 	[HideInInspector]
-	public JSONArray filelist;
+	public JSONArray filelist = new JSONArray();
 	public Texture2D[]  pnglist;
 
 	// Rev Mode

@@ -138,4 +138,25 @@ public sealed class Visitatore : IDisposable
 			servizio.Dispose();
 		try { Directory.Delete(cartella, true); } catch (IOException) { }
 	}
+
+	// Past the intro and the microtutorial, the panel "log in or sign up" open
+	public void Invito()
+	{
+		Entra();
+		while (app.microtutreq)
+			Click(GUI.Controls.Last(c => c.Kind == "Button"));
+		Premi(Loc("60"));
+	}
+
+	// Logs in with that account through the login panel
+	public void Accedi(string email, string password)
+	{
+		Invito();
+		Premi("login");
+		Scrivi(email);
+		Click(GUI.Controls.First(c => c.Kind == "Password"));
+		Scrivi(password);
+		Premi(Loc("18"));
+		Idle();
+	}
 }
