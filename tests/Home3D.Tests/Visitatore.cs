@@ -138,4 +138,20 @@ public sealed class Visitatore : IDisposable
 			servizio.Dispose();
 		try { Directory.Delete(cartella, true); } catch (IOException) { }
 	}
+
+	// A visitor's pause before the click: a panel settles in a frame, two quick clicks make a double tap
+	public void Tocca(string testo)
+	{
+		Attendi(0.5f);
+		Premi(testo);
+	}
+
+	// The microtutorial's three pages, read and closed
+	public void ChiudiAiuto()
+	{
+		Tocca(Loc("231").ToUpper());
+		Tocca(Loc("231").ToUpper());
+		Tocca(Loc("234").ToUpper());
+		Attendi(0.5f);
+	}
 }
