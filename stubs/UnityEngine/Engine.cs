@@ -44,6 +44,8 @@ namespace UnityEngine
 			Input.ResetState();
 			GUI.ResetState();
 			PlayerPrefs.ResetState();
+			Application.QuitCalled = false;
+			Application.OpenedURLs.Clear();
 		}
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }

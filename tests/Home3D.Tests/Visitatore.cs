@@ -138,4 +138,12 @@ public sealed class Visitatore : IDisposable
 			servizio.Dispose();
 		try { Directory.Delete(cartella, true); } catch (IOException) { }
 	}
+
+	// The microtutorial's three pages, clicked through
+	public void Microtutorial()
+	{
+		Premi(Loc("231").ToUpper());
+		Premi(Loc("231").ToUpper());
+		Premi(Loc("234").ToUpper());
+	}
 }
