@@ -86,14 +86,14 @@ public static partial class Host
 		return true;
 	}
 
-	static void Frames(int n)
+	public static void Frames(int n)
 	{
 		for (int i = 0; i < n; i++)
 			Engine.Frame();
 	}
 
 	// Frames until no request has been pending for a second of game time (at most ten minutes of it)
-	static void Idle()
+	public static void Idle()
 	{
 		for (int quiet = 0, n = 0; quiet < 30 && n < 18000; n++)
 		{
@@ -105,7 +105,7 @@ public static partial class Host
 	}
 
 	// X, Y from the top left, as the screen command prints them; one frame
-	static void Mouse(float x, float y, bool held)
+	public static void Mouse(float x, float y, bool held)
 	{
 		lastx = x;
 		lasty = y;

@@ -4,7 +4,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Server;
 using UnityEngine;
 using Xunit;
@@ -54,8 +53,7 @@ public sealed class Visitatore : IDisposable
 
 	public void Frames(int n)
 	{
-		for (int i = 0; i < n; i++)
-			Engine.Frame();
+		Host.Frames(n);
 	}
 
 	public void Attendi(float secondi)
@@ -63,23 +61,16 @@ public sealed class Visitatore : IDisposable
 		Frames((int)Math.Ceiling(secondi / Engine.Step));
 	}
 
-	// Frames until no request has been pending for half a second of game time
+	// Frames until no request is pending, as the player's idle
 	public void Idle()
 	{
-		for (int quiete = 0, n = 0; quiete < 15 && n < 20000; n++)
-		{
-			quiete = WWW.Pending == 0 ? quiete + 1 : 0;
-			if (WWW.Pending > 0)
-				Thread.Sleep(1);
-			Engine.Frame();
-		}
+		Host.Idle();
 	}
 
 	// From the top left, as the GUI record gives it
 	public void Mouse(float x, float y, bool premuto)
 	{
-		Input.SetMouse(x, Screen.height - y, premuto);
-		Engine.Frame();
+		Host.Mouse(x, y, premuto);
 	}
 
 	public void Click(float x, float y)
