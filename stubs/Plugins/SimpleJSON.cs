@@ -145,7 +145,6 @@ namespace SimpleJSON
 		public string Value
 		{
 			get { return text ?? string.Empty; }
-			set { SetLeaf(Kind.String, value); }
 		}
 
 		public int AsInt
@@ -157,7 +156,6 @@ namespace SimpleJSON
 		public float AsFloat
 		{
 			get { return (float)AsDouble(); }
-			set { SetLeaf(Kind.Number, value.ToString("R", CultureInfo.InvariantCulture)); }
 		}
 
 		public bool AsBool
@@ -167,7 +165,6 @@ namespace SimpleJSON
 				bool b;
 				return bool.TryParse(Value, out b) ? b : AsDouble() != 0;
 			}
-			set { SetLeaf(Kind.Bool, value ? "true" : "false"); }
 		}
 
 		double AsDouble()
@@ -225,11 +222,6 @@ namespace SimpleJSON
 		public static implicit operator string(JSONNode d)
 		{
 			return ReferenceEquals(d, null) ? null : d.Value;
-		}
-
-		public static implicit operator JSONNode(string s)
-		{
-			return s == null ? new JSONNode(Kind.Null, "null") : new JSONNode(Kind.String, s);
 		}
 
 		// JSON text ("" for a missing node)

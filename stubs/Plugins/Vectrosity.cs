@@ -26,13 +26,11 @@ namespace Vectrosity
 
 		public Material material
 		{
-			get { return rend.sharedMaterial; }
 			set { rend.sharedMaterial = value; }
 		}
 
 		public bool active
 		{
-			get { return go.activeSelf; }
 			set { go.SetActive(value); }
 		}
 

@@ -290,7 +290,7 @@ namespace UnityEngine
 		public GUIContent(Texture image, string tooltip) { this.image = image; }
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, MiddleLeft, MiddleCenter }
+	public enum TextAnchor { UpperCenter, MiddleLeft, MiddleCenter }
 
 	public enum ScaleMode { StretchToFill, ScaleToFit }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		Vector3[] verts = new Vector3[0], norms = new Vector3[0];
 		Vector2[] uvs = new Vector2[0];
-		Vector4[] tans = new Vector4[0];
 		List<int[]> subs = new List<int[]> { new int[0] };
 		internal MeshFilter owner;
 
@@ -18,9 +17,8 @@ namespace UnityEngine
 		public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); } }
 		public Vector3[] normals { get { return (Vector3[])norms.Clone(); } set { norms = (Vector3[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])uvs.Clone(); } set { uvs = (Vector2[])value.Clone(); } }
-		public Vector4[] tangents { get { return (Vector4[])tans.Clone(); } set { tans = (Vector4[])value.Clone(); } }
+		public Vector4[] tangents { set { } }
 		public Bounds bounds { get; set; }
-		internal int vertexCount { get { return verts.Length; } }
 
 		// all submeshes one after the other
 		public int[] triangles
@@ -50,7 +48,7 @@ namespace UnityEngine
 
 		public void Clear()
 		{
-			verts = new Vector3[0]; norms = new Vector3[0]; uvs = new Vector2[0]; tans = new Vector4[0];
+			verts = new Vector3[0]; norms = new Vector3[0]; uvs = new Vector2[0];
 			subs = new List<int[]> { new int[0] };
 			bounds = new Bounds();
 		}
@@ -292,7 +290,7 @@ namespace UnityEngine
 	}
 
 	public enum TextureFormat { ARGB32, PVRTC_RGB4 }
-	public enum TextureWrapMode { Repeat, Clamp }
+	public enum TextureWrapMode { Clamp }
 	public enum FilterMode { Bilinear, Trilinear }
 }
 

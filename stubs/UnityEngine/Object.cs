@@ -25,7 +25,6 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) { return Alive(o); }
 		public override bool Equals(object o) { return ReferenceEquals(this, o); }
 		public override int GetHashCode() { return base.GetHashCode(); }
-		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		// a copy of an asset (Material, Mesh...); GameObjects clone through CloneTree
 		internal virtual Object Copy() { return (Object)MemberwiseClone(); }
