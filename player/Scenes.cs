@@ -50,10 +50,11 @@ public static partial class Host
 		new GameObject("AFPSCounter").AddComponent<AFPSCounter>();
 		new GameObject("GvrViewer").AddComponent<GvrViewer>();
 
-		// The scripts last: their Awake finds the objects above
+		// The scripts last: their Awake finds the objects above; the sticks (UI in Unity, whose events come
+		// before the scripts' Update) take a press before avatarscript sees it
 		Script<click>(main);
-		Script<avatarscript>(avatar);
 		Script<Joystick>(avatar);
+		Script<avatarscript>(avatar);
 	}
 
 	// A script as the scene file holds it: its public strings are "", never null; then its Awake runs

@@ -176,8 +176,8 @@ public class avatarscript : MonoBehaviour {
 					}
 				}
 			}
-			//PRESSIONE LUNGA SULLA SELEZIONE: FINITURE O VARIANTI
-			if(Input.GetMouseButton(0) && (Time.time - clicktime) > 1.0f && (Input.mousePosition - presspos).magnitude < 10 && (myclick.ismatchangeable || myclick.isvariantable) && !myclick.anyrequester && !myclick.IsInGuiVirtual())
+			//PRESSIONE LUNGA SULLA SELEZIONE: FINITURE O VARIANTI (NON DOVE TENERE PREMUTO CAMMINA)
+			if(Input.GetMouseButton(0) && (Time.time - clicktime) > 1.0f && (Input.mousePosition - presspos).magnitude < 10 && (myclick.ismatchangeable || myclick.isvariantable) && !onebuttonwalk && !myclick.anyrequester && !myclick.IsInGuiVirtual())
 			{
 				myclick.changemat = true;
 				myclick.longpressicon.SetActive(true);

@@ -20,6 +20,8 @@ namespace UnityEngine
 		{
 			hit = new RaycastHit();
 			Transform t = transform;
+			Vector3 sc = t.lossyScale;
+			if (sc.x == 0 || sc.y == 0 || sc.z == 0) return false; // a flat box (no inverse): the ray passes
 			Vector3 o = t.InverseTransformPoint(ray.origin), d = t.InverseTransformPoint(ray.origin + ray.direction) - o;
 			Vector3 lo = LocalBox.min, hi = LocalBox.max;
 			float tmin = 0, tmax = float.PositiveInfinity;
@@ -40,7 +42,7 @@ namespace UnityEngine
 				if (tmin > tmax) return false;
 			}
 			if (axis < 0) return false; // the ray starts inside the box
-			Vector3 n = Vector3.zero, ls = t.lossyScale;
+			Vector3 n = Vector3.zero, ls = sc;
 			if (axis == 0) n.x = sign / ls.x; else if (axis == 1) n.y = sign / ls.y; else n.z = sign / ls.z;
 			hit.point = ray.GetPoint(tmin);
 			hit.normal = (t.rotation * n).normalized;

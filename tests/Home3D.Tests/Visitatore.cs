@@ -138,4 +138,28 @@ public sealed class Visitatore : IDisposable
 			servizio.Dispose();
 		try { Directory.Delete(cartella, true); } catch (IOException) { }
 	}
+
+	// A calm tap on a button, half a second from the taps before and after: quicker taps are a double
+	// tap, which walks to where the tap was once the panel closes; and a panel's first frame is drawn
+	// at the scale before it (this single OnGUI pass draws before the resize the click caused)
+	public void Tocca(string testo)
+	{
+		Attendi(0.5f);
+		Premi(testo);
+		Attendi(0.5f);
+	}
+
+	public void ChiudiMicrotutorial()
+	{
+		foreach (string k in new[] { "231", "231", "234" })
+			Tocca(Loc(k).ToUpper());
+	}
+
+	// Where a point of the scene is on the screen, from the top left
+	public Vector2 Punto(Vector3 mondo)
+	{
+		Vector3 p = Camera.main.WorldToScreenPoint(mondo);
+		Assert.True(p.z > 0, "behind the camera: " + mondo);
+		return new Vector2(p.x, Screen.height - p.y);
+	}
 }
