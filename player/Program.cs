@@ -92,14 +92,15 @@ public static partial class Host
 			Engine.Frame();
 	}
 
-	// Frames until no request has been pending for a second of game time (at most ten minutes of it)
+	// Frames until no request has been pending for a second of game time (at most ten minutes of it);
+	// while one is, game time goes no faster than the clock, as on a phone
 	public static void Idle()
 	{
 		for (int quiet = 0, n = 0; quiet < 30 && n < 18000; n++)
 		{
 			quiet = WWW.Pending == 0 ? quiet + 1 : 0;
 			if (WWW.Pending > 0)
-				Thread.Sleep(1);
+				Thread.Sleep((int)(Engine.Step * 1000));
 			Engine.Frame();
 		}
 	}

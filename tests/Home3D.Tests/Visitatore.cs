@@ -130,11 +130,14 @@ public sealed class Visitatore : IDisposable
 		try { Directory.Delete(cartella, true); } catch (IOException) { }
 	}
 
-	// A visitor's pause before the click: a panel settles in a frame, two quick clicks make a double tap
+	// A calm tap on a button, half a second from the taps before and after: quicker taps are a double
+	// tap, which walks to where the tap was once the panel closes; and a panel's first frame is drawn
+	// at the scale before it (this single OnGUI pass draws before the resize the click caused)
 	public void Tocca(string testo)
 	{
 		Attendi(0.5f);
 		Premi(testo);
+		Attendi(0.5f);
 	}
 
 	// The microtutorial's three pages, read and closed
@@ -143,7 +146,6 @@ public sealed class Visitatore : IDisposable
 		Tocca(Loc("231").ToUpper());
 		Tocca(Loc("231").ToUpper());
 		Tocca(Loc("234").ToUpper());
-		Attendi(0.5f);
 	}
 
 	// Past the intro and the microtutorial, the panel "log in or sign up" open
@@ -164,5 +166,13 @@ public sealed class Visitatore : IDisposable
 		Scrivi(password);
 		Premi(Loc("18"));
 		Idle();
+	}
+
+	// Where a point of the scene is on the screen, from the top left
+	public Vector2 Punto(Vector3 mondo)
+	{
+		Vector3 p = Camera.main.WorldToScreenPoint(mondo);
+		Assert.True(p.z > 0, "behind the camera: " + mondo);
+		return new Vector2(p.x, Screen.height - p.y);
 	}
 }
