@@ -38,6 +38,8 @@ public static partial class Host
 				break;
 			if (!Command(w, line.Trim()))
 				Console.WriteLine("? " + line);
+			if (Application.QuitCalled)
+				break;
 		}
 	}
 
@@ -49,6 +51,8 @@ public static partial class Host
 			Engine.Frame();
 			return true;
 		}
+		if (w[0] == "url" && w.Length == 2)
+			return Url(w[1]);
 		float a = 0, b = 0;
 		if (w.Length > 1 && !float.TryParse(w[1], out a) || w.Length > 2 && !float.TryParse(w[2], out b))
 			return false;
@@ -62,6 +66,7 @@ public static partial class Host
 			case "press": Mouse(a, b, true); break;
 			case "move": Mouse(a, b, true); break;
 			case "release": Mouse(lastx, lasty, false); break;
+			case "head": return Head(a, b);
 			case "back":
 				if (GvrViewer.Instance == null)
 					return false;
@@ -88,7 +93,7 @@ public static partial class Host
 
 	public static void Frames(int n)
 	{
-		for (int i = 0; i < n; i++)
+		for (int i = 0; i < n && !Application.QuitCalled; i++)
 			Engine.Frame();
 	}
 
@@ -96,7 +101,7 @@ public static partial class Host
 	// while one is, game time goes no faster than the clock, as on a phone
 	public static void Idle()
 	{
-		for (int quiet = 0, n = 0; quiet < 30 && n < 18000; n++)
+		for (int quiet = 0, n = 0; quiet < 30 && n < 18000 && !Application.QuitCalled; n++)
 		{
 			quiet = WWW.Pending == 0 ? quiet + 1 : 0;
 			if (WWW.Pending > 0)
@@ -112,6 +117,31 @@ public static partial class Host
 		lasty = y;
 		Input.SetMouse(x, Screen.height - y, held);
 		Engine.Frame();
+	}
+
+	// Turns the camera as turning the phone would, while head tracking is on; one frame
+	public static bool Head(float pitch, float yaw)
+	{
+		GvrHead h = Camera.main != null ? Camera.main.GetComponent<GvrHead>() : null;
+		if (h == null || !h.enabled)
+			return false;
+		h.transform.localEulerAngles += new Vector3(pitch, yaw, 0);
+		Engine.Frame();
+		return true;
+	}
+
+	// A link opened while the app runs, as the phone hands it on: to the intro, or else to the Viewer
+	static bool Url(string link)
+	{
+		GameObject o = GameObject.Find("Intro");
+		if (o != null)
+			o.GetComponent<intro>().WakeupFromURL(link);
+		else if ((o = GameObject.Find("MainObject")) != null)
+			o.GetComponent<click>().WakeupFromURL(link);
+		else
+			return false;
+		Engine.Frame();
+		return true;
 	}
 
 	static void Click(float x, float y)

@@ -52,7 +52,7 @@ public static partial class Host
 
 		// The scripts last: their Awake finds the objects above; the sticks (UI in Unity, whose events come
 		// before the scripts' Update) take a press before avatarscript sees it
-		Script<click>(main);
+		Script<click>(main).versione = "1.0";	// the version the scene file holds
 		Script<Joystick>(avatar);
 		Script<avatarscript>(avatar);
 	}

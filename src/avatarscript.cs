@@ -177,7 +177,7 @@ public class avatarscript : MonoBehaviour {
 				}
 			}
 			//PRESSIONE LUNGA SULLA SELEZIONE: FINITURE O VARIANTI (NON DOVE TENERE PREMUTO CAMMINA)
-			if(Input.GetMouseButton(0) && (Time.time - clicktime) > 1.0f && (Input.mousePosition - presspos).magnitude < 10 && (myclick.ismatchangeable || myclick.isvariantable) && !onebuttonwalk && !myclick.anyrequester && !myclick.IsInGuiVirtual())
+			if(Input.GetMouseButton(0) && (Time.time - clicktime) > 1.0f && (Input.mousePosition - presspos).magnitude < 10 && (myclick.ismatchangeable || myclick.isvariantable) && !onebuttonwalk && !myclick.vrmode && !myclick.anyrequester && !myclick.IsInGuiVirtual())
 			{
 				myclick.changemat = true;
 				myclick.longpressicon.SetActive(true);

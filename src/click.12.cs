@@ -220,10 +220,7 @@ public partial class click : MonoBehaviour
 				{
 					JSONNode voce = materiali[i++];
 					mat.color = new Color(voce["r"].AsFloat / 255f, voce["g"].AsFloat / 255f, voce["b"].AsFloat / 255f, mat.color.a);
-					if (voce["tex"].Value != string.Empty)
-					{
-						mat.mainTexture = FindInModTextureOrLoad(voce["tex"].Value);
-					}
+					mat.mainTexture = voce["tex"].Value != string.Empty ? FindInModTextureOrLoad(voce["tex"].Value) : null;	// senza tex, tinta unita
 				}
 			}
 		}

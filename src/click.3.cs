@@ -158,8 +158,8 @@ public partial class click : MonoBehaviour
                 {
                     Vector3 vp = MainCam.WorldToScreenPoint(punto1);
                     Vector3 sp = MainCam.WorldToScreenPoint(punto2);
-                    ShowEvid(new Vector3(sp.x*resizeRatio.x,sp.y*resizeRatio.y,0),90f,90f);
-                    ShowEvid(new Vector3(vp.x*resizeRatio.x,vp.y*resizeRatio.y,0),75f,75f,Color.blue);
+                    ShowEvid(sp,90f,90f);
+                    ShowEvid(vp,75f,75f,Color.blue);
                     SetHUD(Loc["47"],1000,200f*resizeRatio.x,160f*resizeRatio.y,"doubtap");
                 }
                 else

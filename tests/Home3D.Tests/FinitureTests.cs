@@ -74,6 +74,19 @@ public class FinitureTests
 			Assert.Equal(Color.white, Faccia("schienale", 0).color);
 			Assert.Equal("m_legno", Faccia("schienale", 0).mainTexture.name);
 			Assert.Equal(0, GameObject.Find("11-Sofa").GetComponent<data>().variantnumb);
+
+			// turned to the window, a press on its glass opens its variants, which go onto its frame, not the wall
+			v.Tocca("X");
+			for (int x = 600; x >= 400; x -= 50)
+				v.Mouse(x, 300, true);
+			v.Mouse(400, 300, false);
+			string muro = string.Join(",", GameObject.Find("Muro_2").GetComponent<Renderer>().sharedMaterials.Select(m => m.mainTexture.name + m.color));
+			PressioneLunga(v, new Vector3(0f, 1.5f, 4f));
+			Assert.True(v.Mostra(v.Loc("69").ToUpper()));
+			Scegli(v, "Bianca");
+			Assert.Equal(new Color(245f / 255f, 245f / 255f, 245f / 255f), Faccia("cornice", 0).color);
+			Assert.Null(Faccia("cornice", 0).mainTexture);
+			Assert.Equal(muro, string.Join(",", GameObject.Find("Muro_2").GetComponent<Renderer>().sharedMaterials.Select(m => m.mainTexture.name + m.color)));
 		}
 	}
 }

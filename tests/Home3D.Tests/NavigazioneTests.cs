@@ -106,8 +106,8 @@ public class NavigazioneTests
 			Assert.True(v.app.vrmode && GvrViewer.Instance.VRModeEnabled);
 			Assert.True(avatar.GetComponent<avatarscript>().nobuttonmode);
 
-			// the visitor bends the head (on the phone the head tracking turns the camera) to gaze at the floor
-			Camera.main.transform.localEulerAngles = new Vector3(30, 0, 0);
+			// the visitor bends the head, as the player's head command does, to gaze at the floor
+			Assert.True(Host.Head(30, 0));
 			RaycastHit pavimento;
 			Assert.True(Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(640, 360, 0)), out pavimento, Mathf.Infinity));
 			Assert.Equal("PAVIMENTO", pavimento.collider.tag);
@@ -117,6 +117,13 @@ public class NavigazioneTests
 			// the icon fills in a second and a half, then the walk takes as many seconds as metres (2.8)
 			v.Attendi(4f);
 			Assert.True(Vector3.Distance(avatar.position, new Vector3(pavimento.point.x, 0, pavimento.point.z)) < 0.1f, "avatar at " + avatar.position);
+
+			// a finger held on the screen opens no finishes panel, which VR doesn't show
+			v.Mouse(640, 360, true);
+			v.Attendi(1.2f);
+			v.Mouse(640, 360, false);
+			v.Frames(1);
+			Assert.False(v.app.changemat || v.app.longpressicon.activeSelf);
 
 			// the back button leaves VR
 			GvrViewer.Instance.BackButtonPressed = true;
