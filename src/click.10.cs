@@ -353,6 +353,7 @@ public partial class click : MonoBehaviour {
 			PlayerPrefs.DeleteAll();
 			PlayerPrefs.Save();
 			clearcache = false;
+			clearall = false;
 			WritePrefs("clearcache",0);
 			logout();
 		}
@@ -677,6 +678,7 @@ public partial class click : MonoBehaviour {
 				facebookpicture = tmpjson["data"]["url"].Value;
 			}
 			
+			www.Dispose();
 				
 			www = new WWW( facebookpicture);
 			yield return www;
@@ -720,16 +722,18 @@ public partial class click : MonoBehaviour {
 					}
 				}
 				newpic.Apply();
+				Destroy(returnedpic);
 				
 				friendpiclist.Add(newpic);
 			}
 			else
 			{
 				
-				Texture2D returnedpic = cornice;
+				Texture2D returnedpic = Instantiate(cornice);
 				returnedpic.name = fbid;
 				friendpiclist.Add(returnedpic);
 			}
+			www.Dispose();
 			
 				
 				
@@ -876,7 +880,7 @@ public partial class click : MonoBehaviour {
 				if(scrollVelocity!=0)
 				{
 					LoaderScrollPosition.x -= ((int)(framevel*Time.deltaTime));
-					if(timeSinceTouchPhaseEnded>=inertiaDuration)
+					if(timeSinceTouchPhaseEnded>=1f)
 					{
 						scrollVelocity = 0;
 						hasscrolled = false;

@@ -536,7 +536,8 @@ public partial class click : MonoBehaviour
 	{
 		string nome = "Home3D_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".png";
 		yield return null;
-		Application.CaptureScreenshot(Path.Combine(Application.persistentDataPath, nome));
+		// sui telefoni CaptureScreenshot mette già il nome in persistentDataPath
+		Application.CaptureScreenshot(Application.isMobilePlatform ? nome : Path.Combine(Application.persistentDataPath, nome));
 		yield return null;
 		SetHUD(nome, 3, 0, 0, "photo");
 	}
@@ -584,9 +585,7 @@ public partial class click : MonoBehaviour
 		PlayerPrefs.SetInt("microtutlevel", microtutlevel);
 		PlayerPrefs.SetInt("nocache", nocache ? 1 : 0);
 		PlayerPrefs.SetInt("clearcache", clearcache ? 1 : 0);
-		// clearall si fa una volta sola: UpdateSettings l'ha appena fatto
-		clearall = false;
-		PlayerPrefs.SetInt("clearall", 0);
+		PlayerPrefs.SetInt("clearall", clearall ? 1 : 0);
 		PlayerPrefs.SetString("showtut", showtut.ToString());
 		PlayerPrefs.SetString("tut1viewed", tut1viewed.ToString());
 		PlayerPrefs.SetString("tut2viewed", tut2viewed.ToString());

@@ -278,7 +278,7 @@ public partial class click : MonoBehaviour
             float txth = circular.label.CalcHeight(new GUIContent(warnmessage),req.width-margin*2) + 5;
             float reqh = txth + margin*3 + 53;
 
-            req = new Rect( Screen.width/2-150, Screen.height/2-reqh/2, 300, reqh);
+            req = new Rect( (int)scrw/2-150, (int)scrh/2-reqh/2, 300, reqh);
 
             GUI.skin = squarecirc;
             GUI.BeginGroup(req);
@@ -1400,7 +1400,7 @@ public partial class click : MonoBehaviour
                         GUI.Label(new Rect(0,8+prwsize*k,24,24),Resources.Load<Texture2D>("guielem/flagbase"));
                     }
 
-                    if(GUI.Button(new Rect(0,prwsize*k,prwsize+24,prwsize),new GUIContent("",Variants[k]["title_it"].Value),StileVariants))
+                    if(GUI.Button(new Rect(0,prwsize*k,prwsize+24,prwsize),new GUIContent("",Variants[k]["title_"+lang].Value),StileVariants))
                     {
                         if(currdata.tipo == "ARREDO")
                         {
@@ -1418,7 +1418,7 @@ public partial class click : MonoBehaviour
                     GUI.color = getvarcolorforGUI(Variants,k);
                     GUI.DrawTexture(new Rect(24,prwsize*k+1,prwsize-2,prwsize-2),getvartex(Variants,k));
                     GUI.color = cgui;
-                    GUI.Label(new Rect(24+prwsize+5,prwsize*k+4,req2.width-prwsize-5-margin,prwsize-4), Variants[k]["title_it"].Value, StileVariants);
+                    GUI.Label(new Rect(24+prwsize+5,prwsize*k+4,req2.width-prwsize-5-margin,prwsize-4), Variants[k]["title_"+lang].Value, StileVariants);
                 }
                 GUI.EndScrollView();
             GUI.EndGroup();
@@ -1447,7 +1447,7 @@ public partial class click : MonoBehaviour
         
         GUI.backgroundColor = cgui;
 
-        if(GvrViewer.Instance.BackButtonPressed)
+        if(GvrViewer.Instance.BackButtonPressed && Event.current.type == EventType.Repaint)	// OnGUI gira a ogni evento: una volta sola a frame
         {
             vrmode = !vrmode;
 	        SetVRMode(vrmode);

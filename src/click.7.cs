@@ -85,6 +85,10 @@ public partial class click : MonoBehaviour
 
             progress = 0f;
         }
+        else
+        {
+            DisplayWWWError(texwww.error, true);
+        }
 
         texwww.Dispose();
     }
@@ -292,5 +296,6 @@ public partial class click : MonoBehaviour
         {
             DisplayWWWError(texwww.error, true);
         }
+        texwww.Dispose();
     }
 }

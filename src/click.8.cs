@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -345,8 +346,8 @@ public partial class click : MonoBehaviour {
 					float rotx = 0; float roty = 0; float rotz = 0;
 					if(JsonCurrItem["light_pos"].Value != string.Empty) {
 						string[] pos = JsonCurrItem["light_pos"].Value.Split(',');
-						posx = float.Parse(pos[0]); posy = float.Parse(pos[1]); posz = float.Parse(pos[2]);
-						rotx = float.Parse(pos[3]); roty = float.Parse(pos[4]); rotz = float.Parse(pos[5]);
+						posx = float.Parse(pos[0], CultureInfo.InvariantCulture); posy = float.Parse(pos[1], CultureInfo.InvariantCulture); posz = float.Parse(pos[2], CultureInfo.InvariantCulture);
+						rotx = float.Parse(pos[3], CultureInfo.InvariantCulture); roty = float.Parse(pos[4], CultureInfo.InvariantCulture); rotz = float.Parse(pos[5], CultureInfo.InvariantCulture);
 						luce.transform.localPosition = new Vector3(posx, posy, posz); luce.transform.localEulerAngles = new Vector3(rotx, roty, rotz);
 					}
 					// caratteristiche luce

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -589,7 +590,7 @@ public partial class click : MonoBehaviour
 
         TeleportActive(true);
 
-        desktop.transform.position = desktop.transform.position - new Vector3(0, float.Parse(strDefFloor) / 100, 0);//Abbasso a terra3dmini
+        desktop.transform.position = desktop.transform.position - new Vector3(0, float.Parse(strDefFloor, CultureInfo.InvariantCulture) / 100, 0);//Abbasso a terra3dmini
         desktop.SetActive(true); //VR
         sole.GetComponent<Light>().flare = myflare; //VR
 
@@ -822,8 +823,8 @@ public partial class click : MonoBehaviour
             {
                 toload = GameObject.CreatePrimitive(PrimitiveType.Sphere);
                 toload.name = modtoload;
-                toload.GetComponent<Renderer>().sharedMaterial.shader = Shader.Find("Diffuse");
-                toload.GetComponent<Renderer>().sharedMaterial.color = new Color(UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value, 0);
+                toload.GetComponent<Renderer>().material.shader = Shader.Find("Diffuse");
+                toload.GetComponent<Renderer>().material.color = new Color(UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value, 0);
                 toload.transform.localScale = Vector3.one * 0.5f;
                 DestroyImmediate(toload.GetComponent<Collider>());
                 toload.SetActive(false);

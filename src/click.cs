@@ -439,6 +439,7 @@ public partial class click : MonoBehaviour
 
 	private void Awake() 
 	{
+		mymat.myclick = this;
 
 		// Initialize lists
 		CapitolatoVariants = new JSONArray();

@@ -13,7 +13,7 @@ public class intro : MonoBehaviour {
 		vuoto = new GUIStyle();
 		vuoto.BaseTextColor(Color.white);
 		vuoto.alignment = TextAnchor.MiddleCenter;
-		PlayerPrefs.SetInt("skipintro", 0);
+		if(!PlayerPrefs.HasKey("skipintro")) PlayerPrefs.SetInt("skipintro", 0);
 		PlayerPrefs.Save();
 		skipintro = PlayerPrefs.GetInt("skipintro");
 		Debug.Log(skipintro);

@@ -57,6 +57,9 @@ namespace UnityEngine
 			get { return OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer; }
 		}
 
+		// the host runs on a desktop
+		public static bool isMobilePlatform { get { return false; } }
+
 		public static NetworkReachability internetReachability
 		{
 			get { return NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }

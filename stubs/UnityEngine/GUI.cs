@@ -290,6 +290,15 @@ namespace UnityEngine
 		public GUIContent(Texture image, string tooltip) { this.image = image; }
 	}
 
+	// OnGUI runs once a frame here, one pass that takes the input and draws: always a Repaint
+	public class Event
+	{
+		public static readonly Event current = new Event();
+		public readonly EventType type = EventType.Repaint;
+	}
+
+	public enum EventType { Repaint }
+
 	public enum TextAnchor { UpperCenter, MiddleLeft, MiddleCenter }
 
 	public enum ScaleMode { StretchToFill, ScaleToFit }

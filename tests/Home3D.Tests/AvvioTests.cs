@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -15,6 +16,13 @@ public class AvvioTests
 			v.Premi("SPIEGAZIONI DIFFERENZA EDITOR - APP MOBILE");
 			Assert.Equal("Viewer", Engine.ActiveScene);
 			Assert.NotNull(GameObject.Find("MainObject").GetComponent<click>());
+
+			// "Non mostrare più" holds at the next start
+			v.Avvia();
+			Assert.Equal("Intro", Engine.ActiveScene);
+			v.Premi("Non mostrare più");
+			v.Avvia();
+			Assert.Equal("Viewer", Engine.ActiveScene);
 		}
 	}
 
@@ -23,6 +31,7 @@ public class AvvioTests
 	{
 		using (Visitatore v = new Visitatore())
 		{
+			CultureInfo.CurrentCulture = new CultureInfo("it-IT");	// a decimal comma: the data keeps its dots
 			v.Entra();
 			// walls of each kind; the WDWALLs hold the window (84, 90 cm up) and the door (56)
 			Assert.Equal("WALL", Dati("Muro_1").tipo);
@@ -45,6 +54,7 @@ public class AvvioTests
 			// furniture: the lamp's light (off), the radio's sound, the door's animator, the sofa's variant 1
 			GameObject luce = GameObject.Find("MIA LUCE");
 			Assert.Equal("10-Lamp", luce.transform.parent.name);
+			Assert.Equal(1.6f, luce.transform.localPosition.y, 2);
 			Assert.False(luce.GetComponent<Light>().enabled);
 			Assert.Equal("radio.wav", GameObject.Find("12-Radio").GetComponent<AudioSource>().clip.name);
 			Assert.NotNull(GameObject.Find("anta").GetComponent<Animator>().runtimeAnimatorController);

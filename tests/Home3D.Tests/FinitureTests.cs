@@ -68,7 +68,7 @@ public class FinitureTests
 			Assert.True(v.Mostra(v.Loc("69").ToUpper()));
 			Assert.Equal(new Color(60f / 255f, 40f / 255f, 20f / 255f), Faccia("schienale", 0).color);
 
-			Scegli(v, "Rosso");
+			Scegli(v, "Red");
 			Assert.Equal(new Color(200f / 255f, 40f / 255f, 40f / 255f), Faccia("seduta", 0).color);
 			Assert.Equal("m_tessuto", Faccia("seduta", 0).mainTexture.name);
 			Assert.Equal(Color.white, Faccia("schienale", 0).color);
@@ -83,7 +83,7 @@ public class FinitureTests
 			string muro = string.Join(",", GameObject.Find("Muro_2").GetComponent<Renderer>().sharedMaterials.Select(m => m.mainTexture.name + m.color));
 			PressioneLunga(v, new Vector3(0f, 1.5f, 4f));
 			Assert.True(v.Mostra(v.Loc("69").ToUpper()));
-			Scegli(v, "Bianca");
+			Scegli(v, "White");
 			Assert.Equal(new Color(245f / 255f, 245f / 255f, 245f / 255f), Faccia("cornice", 0).color);
 			Assert.Null(Faccia("cornice", 0).mainTexture);
 			Assert.Equal(muro, string.Join(",", GameObject.Find("Muro_2").GetComponent<Renderer>().sharedMaterials.Select(m => m.mainTexture.name + m.color)));
