@@ -211,7 +211,7 @@ public partial class click : MonoBehaviour {
 			navchoiceenabled = tmpstring==string.Empty ? false : bool.Parse(tmpstring);
 			if(navchoiceenabled)
 			{
-				navmode = PlayerPrefs.GetInt("navmode",0);
+				navmode = PlayerPrefs.GetInt("navmode",1);
 			}
 			else
 			{
@@ -273,7 +273,9 @@ public partial class click : MonoBehaviour {
 			
 			mylog = mylog + "**VERSIONE PREFS TROVATA:" + tmpfloat + " doveva essere " + prefsver + "\n";
 			
+			int skipintro = PlayerPrefs.GetInt("skipintro",0);	// la scelta fatta nell'intro resta
 			PlayerPrefs.DeleteAll();
+			PlayerPrefs.SetInt("skipintro",skipintro);
 			PlayerPrefs.Save();
 			
 			avatarlight = true;

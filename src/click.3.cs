@@ -1573,7 +1573,7 @@ public partial class click : MonoBehaviour
                         player.GetComponent<CharacterController>().center = new Vector3(0,h/2,0);
                         player.GetComponent<CharacterController>().height = h;
                         player.transform.GetChild(0).transform.localPosition = new Vector3(0,h - 0.1f,0);
-                        MainCam.transform.position = new Vector3(MainCam.transform.position.x,h,MainCam.transform.position.z);
+                        MainCam.transform.position = new Vector3(MainCam.transform.position.x,player.transform.position.y+h,MainCam.transform.position.z);
                     }
                     
                     if(navchoiceenabled)

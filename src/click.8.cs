@@ -185,7 +185,7 @@ public partial class click : MonoBehaviour {
 			dati.structural = elem["structural"].AsBool;
 			dati.hasceil = elem["hasceiling"].AsBool;
 			// trasformazioni
-			for(int t=0;t<3;t++) {
+			for(int t=0;t<pavim.GetComponent<Renderer>().sharedMaterials.Length;t++) {
 				pavim.GetComponent<Renderer>().sharedMaterials[t] = FloorMat;
 				pavim.GetComponent<Renderer>().sharedMaterials[t].color = dati.mat[t].colore;
 				pavim.GetComponent<Renderer>().sharedMaterials[t].SetFloat("_Shininess", dati.mat[t].colore.a/255f);
@@ -231,7 +231,7 @@ public partial class click : MonoBehaviour {
 			dati.structural = elem["structural"].AsBool;
 			dati.hasceil = elem["hasceiling"].AsBool;
 			// trasformazioni
-			for(int t=0;t<3;t++) {
+			for(int t=0;t<pavim.GetComponent<Renderer>().sharedMaterials.Length;t++) {
 				pavim.GetComponent<Renderer>().sharedMaterials[t] = FloorMat;
 				pavim.GetComponent<Renderer>().sharedMaterials[t].color = dati.mat[t].colore;
 				pavim.GetComponent<Renderer>().sharedMaterials[t].SetFloat("_Shininess", dati.mat[t].colore.a/255f);
@@ -335,7 +335,7 @@ public partial class click : MonoBehaviour {
 				}
 				if(dati.luce) {
 					obj.AddComponent<UnityEngine.EventSystems.EventTrigger>();
-					GameObject luce; if(obj.transform.childCount > 0) {luce = obj.transform.GetChild(0).gameObject;}
+					GameObject luce; if(obj.transform.childCount > 0 && obj.transform.GetChild(0).GetComponent<Light>()) {luce = obj.transform.GetChild(0).gameObject;}
 					else {luce = new GameObject("Lampadina"); luce.AddComponent<Light>(); luce.transform.parent = obj.transform; luce.transform.localPosition = Vector3.zero;}
 					luce.name = "MIA LUCE";
 					dati.luce_type = elem["luce_type"].Value; dati.luce_intensity = elem["luce_intensity"].AsFloat; dati.luce_range = elem["luce_range"].AsFloat; dati.luce_angle = elem["luce_angle"].AsFloat; dati.luce_color = new Color(elem["luce_colorr"].AsFloat,elem["luce_colorg"].AsFloat,elem["luce_colorb"].AsFloat,1f);

@@ -96,6 +96,13 @@ public class AccountTests
 			v.Premi(v.Loc("16"));
 			foreach (string chiave in new[] { "loggedin", "user", "pass", "usertoken", "userdata" })
 				Assert.False(PlayerPrefs.HasKey(chiave), chiave);
+
+			// with the choice of navigation on, the next start walks as by default
+			PlayerPrefs.SetString("navchoiceenabled", "True");
+			PlayerPrefs.Save();
+			v.Avvia();
+			v.Entra();
+			Assert.Equal(1, v.app.navmode);
 		}
 	}
 }

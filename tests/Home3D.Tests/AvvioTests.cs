@@ -13,14 +13,12 @@ public class AvvioTests
 		using (Visitatore v = new Visitatore())
 		{
 			Assert.Equal("Intro", Engine.ActiveScene);
-			v.Premi("SPIEGAZIONI DIFFERENZA EDITOR - APP MOBILE");
+			v.Premi("Non mostrare più");
 			Assert.Equal("Viewer", Engine.ActiveScene);
 			Assert.NotNull(GameObject.Find("MainObject").GetComponent<click>());
+			v.Idle();
 
-			// "Non mostrare più" holds at the next start
-			v.Avvia();
-			Assert.Equal("Intro", Engine.ActiveScene);
-			v.Premi("Non mostrare più");
+			// the choice holds at the next start
 			v.Avvia();
 			Assert.Equal("Viewer", Engine.ActiveScene);
 		}
@@ -44,14 +42,14 @@ public class AvvioTests
 			Assert.Equal("STAIR", Dati("Scala_6").tipo);
 			Assert.True(GameObject.Find("Scala_6").GetComponent<MeshFilter>().sharedMesh.vertices.Length > 0);
 
-			// floors and ceiling: their top as drawn (10 x 8 m, 2 x 2 m); Pavimento_8 rises 10 cm along x
+			// floors and ceiling (no thickness): their top as drawn (10 x 8 m, 2 x 2 m); Pavimento_8 rises 10 cm along x
 			Assert.Equal(80f, Area("Pavimento_7"), 1);
 			Assert.Equal(4f, Area("Pavimento_8"), 1);
 			Assert.Equal(80f, Area("Soffitto_9"), 1);
 			Assert.Equal(0.1f, GameObject.Find("Pavimento_7").GetComponent<MeshFilter>().sharedMesh.bounds.size.y, 2);
 			Assert.Equal(0.2f, GameObject.Find("Pavimento_8").GetComponent<MeshFilter>().sharedMesh.bounds.size.y, 2);
 
-			// furniture: the lamp's light (off), the radio's sound, the door's animator, the sofa's variant 1
+			// furniture: the lamp's light (off; the model's child is its switch), the radio's sound, the door's animator, the sofa's variant 1
 			GameObject luce = GameObject.Find("MIA LUCE");
 			Assert.Equal("10-Lamp", luce.transform.parent.name);
 			Assert.Equal(1.6f, luce.transform.localPosition.y, 2);
