@@ -187,7 +187,7 @@ public static class func
 		Aggiorna(oggetto, mesh, v);
 	}
 
-	// Nuovi vertici alla mesh, normali, bounds e collider
+	// Nuovi vertici alla mesh, normali, bounds e collider (la stessa mesh riassegnata non rifà il collider: prima null)
 	static void Aggiorna(GameObject oggetto, Mesh mesh, Vector3[] v)
 	{
 		mesh.vertices = v;
@@ -197,6 +197,7 @@ public static class func
 		MeshCollider coll = oggetto.GetComponent<MeshCollider>();
 		if (coll)
 		{
+			coll.sharedMesh = null;
 			coll.sharedMesh = mesh;
 		}
 	}

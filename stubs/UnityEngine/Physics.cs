@@ -8,13 +8,17 @@ namespace UnityEngine
 {
 	public class Collider : Component
 	{
-		public bool enabled = true;
+		bool on = true;
+		public bool enabled { get { return on; } set { if (value && !on) Cook(); on = value; } }
 		public bool isTrigger;
 
 		internal bool Live { get { return !destroyed && enabled && gameObject.activeInHierarchy; } }
 
 		// the collider's box in its object's local space (a mesh collider: the mesh bounds)
 		internal virtual Bounds LocalBox { get { return new Bounds(); } }
+
+		// a mesh collider takes its mesh's shape again when enabled
+		internal virtual void Cook() { }
 
 		internal virtual bool Cast(Ray ray, out RaycastHit hit)
 		{
@@ -74,9 +78,24 @@ namespace UnityEngine
 
 	public class MeshCollider : Collider
 	{
-		public Mesh sharedMesh;
+		// the mesh's shape as it was when another mesh was assigned or the collider enabled, as Unity cooks it:
+		// the same mesh assigned again is not cooked again
+		Mesh mesh;
+		(int index, Vector3 a, Vector3 b, Vector3 c)[] cooked = new (int, Vector3, Vector3, Vector3)[0];
+		Bounds box;
+		public Mesh sharedMesh
+		{
+			get { return mesh; }
+			set { if (!ReferenceEquals(value, mesh)) { mesh = value; Cook(); } }
+		}
 
-		internal override Bounds LocalBox { get { return sharedMesh ? sharedMesh.bounds : new Bounds(); } }
+		internal override void Cook()
+		{
+			cooked = mesh ? mesh.Triangles().ToArray() : new (int, Vector3, Vector3, Vector3)[0];
+			box = mesh ? mesh.bounds : new Bounds();
+		}
+
+		internal override Bounds LocalBox { get { return box; } }
 
 		internal override void OnAdded()
 		{
@@ -91,7 +110,7 @@ namespace UnityEngine
 			if (!sharedMesh) return false;
 			Transform t = transform;
 			bool found = false;
-			foreach (var tri in sharedMesh.Triangles())
+			foreach (var tri in cooked)
 			{
 				Vector3 a = t.TransformPoint(tri.a), b = t.TransformPoint(tri.b), c = t.TransformPoint(tri.c);
 				Vector3 e1 = b - a, e2 = c - a, n = Vector3.Cross(e1, e2);

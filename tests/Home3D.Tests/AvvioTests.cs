@@ -41,6 +41,9 @@ public class AvvioTests
 			Assert.Equal(80f, Area("Soffitto_9"), 1);
 			Assert.Equal(0.1f, GameObject.Find("Pavimento_7").GetComponent<MeshFilter>().sharedMesh.bounds.size.y, 2);
 			Assert.Equal(0.2f, GameObject.Find("Pavimento_8").GetComponent<MeshFilter>().sharedMesh.bounds.size.y, 2);
+			// and a ray meets it where it is drawn, 9.5 cm up at x 11.9
+			Assert.True(Physics.Raycast(new Ray(new Vector3(11.9f, 1f, 4f), Vector3.down), out RaycastHit suolo, 5f));
+			Assert.Equal(0.095f, suolo.point.y, 3);
 
 			// furniture: the lamp's light (off), the radio's sound, the door's animator, the sofa's variant 1
 			GameObject luce = GameObject.Find("MIA LUCE");
