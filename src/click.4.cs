@@ -50,7 +50,7 @@ public partial class click : MonoBehaviour
         float xskew = fxskew / 100f, zskew = fzskew / 100f;
         float xntex = l * walltile, yntex = h * walltile, zntex = s * walltile;
         float yd = (h + xskew + zskew) * walltile, yu = (h + zskew) * walltile, yup = (h + xskew) * walltile;
-        float xskewn = Mathf.Sqrt(l * l + xskew * xskew), zskewn = Mathf.Sqrt(s * s + zskew * zskew);
+        float xskewn = Mathf.Sqrt(l * l + xskew * xskew) * walltile, zskewn = Mathf.Sqrt(s * s + zskew * zskew) * walltile;
 
         //struttura contenitore
         if (wall == null) {
@@ -481,7 +481,7 @@ public partial class click : MonoBehaviour
 				obj = (GameObject)Instantiate(Resources.Load<GameObject> ("open_resize"));
 				obj.AddComponent<BoxCollider> ();
 				obj.GetComponent<BoxCollider> ().center = new Vector3(0,0.5f,0);
-				obj.GetComponent<BoxCollider> ().size = new Vector3(1,1,d.zsize/100);
+				obj.GetComponent<BoxCollider> ().size = new Vector3(1,1,n);
 
 			}
 			obj.tag = "INFISSO";
@@ -539,7 +539,7 @@ public partial class click : MonoBehaviour
 			d.zsize = n * 100;
 			MeshRenderer finmeshrender = old.GetComponent<MeshRenderer> ();
 			finmeshrender.enabled = true;
-			CreaWDWall (old, d.mat);
+			CreaWDWall (old, themat);
 			return old;
 		}
 	}

@@ -299,7 +299,7 @@ public partial class click : MonoBehaviour {
 		t3[3] = 28;t3[4] = 30;t3[5] = 31;
 
 		//elimino le facce se il piano a destra è aperto totalmente
-		if(sxfin + finsx == sx || finsx == sx){
+		if(sxfin + finsx >= sx || finsx >= sx){
 			t3[0] = 0;t3[1] = 0;t3[2] = 0;
 			t3[3] = 0;t3[4] = 0;t3[5] = 0;
 		}
@@ -391,6 +391,7 @@ public partial class click : MonoBehaviour {
 			
 		}
 
+		foreach(Material vecchio in rend.sharedMaterials){Destroy(vecchio);}
 		rend.materials = mats;
 		
 		rend.materials[0].name = "FRONT";

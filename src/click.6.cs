@@ -219,6 +219,7 @@ public partial class click :  MonoBehaviour {
 		matarr [4].name = "TOP";
 		matarr [5].name = "BOT";
 
+		foreach (Material vecchio in rende.sharedMaterials) {Destroy (vecchio);}
 		rende.materials = matarr;
 		rende.reflectionProbeUsage = UnityEngine.Rendering.ReflectionProbeUsage.Off;
 		rende.lightProbeUsage = UnityEngine.Rendering.LightProbeUsage.Off;
@@ -250,8 +251,8 @@ public partial class click :  MonoBehaviour {
 			 float alpha = l / raggiatura; 
 
 			if (meshtocoll == true) {
-				foreach (Transform child in oggetto.transform) {
-					DestroyImmediate(child.gameObject);
+				for (int c = oggetto.transform.childCount - 1; c >= 0; c--) {
+					DestroyImmediate(oggetto.transform.GetChild(c).gameObject);
 				}
 				meshtocoll = false;
 			}
@@ -427,9 +428,7 @@ public partial class click :  MonoBehaviour {
 			warntitle = Loc ["55"];
 			SetSelector ("warn");
 			logmessage = string.Empty;
-		}
-
-		if (www.text.Length == 0){
+		} else if (www.text.Length == 0){
 			warnmessage = "BAD FILE OR CONNECTION ERROR";
 			warntitle = Loc ["55"];
 			SetSelector ("warn");
@@ -499,7 +498,7 @@ public partial class click :  MonoBehaviour {
 				JSONNode jsonm = GiveMeModelJson (loaddata [i] ["resource"].Value);
 				if (jsonm != null) {
 					JSONArray data = JSON.Parse (jsonm ["variants"].Value) [loaddata [i] ["variant"].AsInt] ["data"].AsArray;
-					if (data != null & data.ToString () != string.Empty) {
+					if (data != null && data.ToString () != string.Empty) {
 						for (int ii = 0; ii < data.Count; ii++) {
 							if (data [ii] ["tex"].Value != string.Empty && !findmodtex (data [ii] ["tex"].Value)) {
 								VariantTexList.Add (data [ii] ["tex"].Value);
@@ -548,7 +547,7 @@ public partial class click :  MonoBehaviour {
 
 		if (modtextoload.Length > 1) {
 			modtextoload = modtextoload.Remove (modtextoload.Length - 1, 1);
-			foreach (string name in VariantTexList){
+			foreach (string name in modtextoload.Split (',')){
 
 				Texture2D thetex = findmodtex (name);
 				if (thetex == null ) {
