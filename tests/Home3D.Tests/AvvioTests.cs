@@ -42,7 +42,7 @@ public class AvvioTests
 			Assert.Equal("STAIR", Dati("Scala_6").tipo);
 			Assert.True(GameObject.Find("Scala_6").GetComponent<MeshFilter>().sharedMesh.vertices.Length > 0);
 
-			// floors and ceiling (no thickness): their top as drawn (10 x 8 m, 2 x 2 m); Pavimento_8 rises 10 cm along x
+			// floors, and the ceiling without thickness: their top as drawn (10 x 8 m, 2 x 2 m); Pavimento_8 rises 10 cm along x
 			Assert.Equal(80f, Area("Pavimento_7"), 1);
 			Assert.Equal(4f, Area("Pavimento_8"), 1);
 			Assert.Equal(80f, Area("Soffitto_9"), 1);
