@@ -48,7 +48,7 @@ public class avatarscript : MonoBehaviour {
 		doubleclicktime=0.4f;
 		player=GameObject.Find("avatar");
 		cc=player.GetComponent<CharacterController>();
-		mouseSens=limittimer;
+		mouseSens=1.5f;
 		myclick = GameObject.Find("MainObject").GetComponent<click>();
 		hitinfo=new RaycastHit();
 		avatarcam=GameObject.Find("avatarcam");

@@ -630,11 +630,11 @@ public partial class click : MonoBehaviour
         switch (selector)
         {
             case "warn":
-                guifac = linewidth;
+                guifac = 1.5f;
                 warnreq = true;
                 break;
             case "login":
-                guifac = linewidth;
+                guifac = 1.5f;
                 loginreq = true;
                 break;
             case "logorsign":
@@ -642,15 +642,15 @@ public partial class click : MonoBehaviour
                 logorsignreq = true;
                 break;
             case "signin":
-                guifac = linewidth;
+                guifac = 1.5f;
                 signinreq = true;
                 break;
             case "logout":
-                guifac = linewidth;
+                guifac = 1.5f;
                 logoutreq = true;
                 break;
             case "welcome":
-                guifac = linewidth;
+                guifac = 1.5f;
                 welcomereq = true;
                 break;
             case "load":
@@ -660,7 +660,7 @@ public partial class click : MonoBehaviour
                 loadreq = true;
                 break;
             case "showsettings":
-                guifac = linewidth;
+                guifac = 1.5f;
                 settingsreq = true;
                 break;
             case "loadrev":
@@ -674,7 +674,7 @@ public partial class click : MonoBehaviour
                 navireq = true;
                 break;
             case "rate":
-                guifac = linewidth;
+                guifac = 1.5f;
                 ratereq = true;
                 break;
             case "share":
@@ -682,23 +682,23 @@ public partial class click : MonoBehaviour
                 sharereq = true;
                 break;
             case "vrnavi":
-                guifac = linewidth;
+                guifac = 1.5f;
                 vrnavireq = true;
                 break;
             case "pretutorial":
-                guifac = linewidth;
+                guifac = 1.5f;
                 pretutorialreq = true;
                 break;
             case "microtutorial":
-                guifac = linewidth;
+                guifac = 1.5f;
                 microtutreq = true;
                 break;
             case "changemat":
-                guifac = linewidth;
+                guifac = 1.5f;
                 changematreq = true;
                 break;
             case "variants":
-                guifac = linewidth;
+                guifac = 1.5f;
                 variantsreq = true;
                 break;
             case "":
@@ -724,7 +724,7 @@ public partial class click : MonoBehaviour
         }
         else //NO INTERNET?
         {
-            guifac = linewidth;
+            guifac = 1.5f;
             DisplayErrorWithTitle("Internet or TorleRen Services not available, check your internet connection, or try again later...", "WARNING", true);
         }
     }
