@@ -328,39 +328,35 @@ public partial class click : MonoBehaviour
 
 	public GameObject CreaFinestra(GameObject old, string model, float lungo, float alto, float spesso, Vector3 dim, float fleft, float fbottom, bool updateinfisso, mymat[] themat=null) {
 		GameObject finc, obj;
-		float m, n, o, p, q, r, s, t, u, v, w;
+		float xsize, ysize, zsize, yfinsize, xfinsize, finsx, finbasso;	// in metri
 		data d = old.GetComponent<data> ();
 		if(themat==null) themat = d.mat;
-		v = dim.x;
-		t = dim.y;
 		if (fleft < 0) {
 			fleft = 0;
 		}
-		u = fleft;
-		w = fbottom;
-		m = lungo / 100f;
-		o = alto / 100f;
-		n = spesso / 100f;
-		p = t / 100f;
-		q = v / 100f;
-		r = u / 100f;
-		s = w / 100f;
+		xsize = lungo / 100f;
+		ysize = alto / 100f;
+		zsize = spesso / 100f;
+		yfinsize = dim.y / 100f;
+		xfinsize = dim.x / 100f;
+		finsx = fleft / 100f;
+		finbasso = fbottom / 100f;
 		//assunto uguale per ora
-		if (p > o) {
-			p = o - s;
-			s = o - p;
+		if (yfinsize > ysize) {
+			yfinsize = ysize - finbasso;
+			finbasso = ysize - yfinsize;
 		}
-		if (q > m) {
-			q = m - r;
-			r = m - q;
+		if (xfinsize > xsize) {
+			xfinsize = xsize - finsx;
+			finsx = xsize - xfinsize;
 		}
-		if (p + s > o) {
-			s = o - p;
-			p = o - s;
+		if (yfinsize + finbasso > ysize) {
+			finbasso = ysize - yfinsize;
+			yfinsize = ysize - finbasso;
 		}
-		if (r + q > m) {
-			r = m - q;
-			q = m - r;
+		if (finsx + xfinsize > xsize) {
+			finsx = xsize - xfinsize;
+			xfinsize = xsize - finsx;
 
 		}
 		if (d.tipo == "WALL") {
@@ -373,16 +369,16 @@ public partial class click : MonoBehaviour
 			data dnew = finc.AddComponent<data> ();
 			dnew.tipo = "WDWALL";
 			dnew.id = d.id;
-			dnew.xsize = m * 100;
-			dnew.ysize = o * 100;
-			dnew.zsize = n * 100;
+			dnew.xsize = xsize * 100;
+			dnew.ysize = ysize * 100;
+			dnew.zsize = zsize * 100;
 			dnew.posizione = d.posizione;
 			dnew.rotazione = finc.transform.eulerAngles;
 			dnew.bloccato = d.bloccato;
-			dnew.yfinsize = p * 100;
-			dnew.xfinsize = q * 100;
-			dnew.finsx = r * 100;
-			dnew.finbasso = s * 100;
+			dnew.yfinsize = yfinsize * 100;
+			dnew.xfinsize = xfinsize * 100;
+			dnew.finsx = finsx * 100;
+			dnew.finbasso = finbasso * 100;
 			dnew.finrot = d.finrot;
 			dnew.finscale = d.finscale;
 			dnew.wdmodel = model;
@@ -444,10 +440,10 @@ public partial class click : MonoBehaviour
 			}
 			//DIMENSIONAMENTO INFISSO
 			if (ParsePrwName (model).Contains ("resize")) {
-				obj.transform.localScale = new Vector3 (q, p, 1);
+				obj.transform.localScale = new Vector3 (xfinsize, yfinsize, 1);
 			}
 			obj.transform.parent = finc.transform;
-			obj.transform.localPosition = new Vector3 (-m / 2 + r + q / 2, s, 0);
+			obj.transform.localPosition = new Vector3 (-xsize / 2 + finsx + xfinsize / 2, finbasso, 0);
 			dnew.finrot = finc.transform.GetChild(4).gameObject.transform.localEulerAngles;
 			dnew.finscale = finc.transform.GetChild(4).gameObject.transform.localScale;
 			//ANIMAZIONE
@@ -481,7 +477,7 @@ public partial class click : MonoBehaviour
 				obj = (GameObject)Instantiate(Resources.Load<GameObject> ("open_resize"));
 				obj.AddComponent<BoxCollider> ();
 				obj.GetComponent<BoxCollider> ().center = new Vector3(0,0.5f,0);
-				obj.GetComponent<BoxCollider> ().size = new Vector3(1,1,n);
+				obj.GetComponent<BoxCollider> ().size = new Vector3(1,1,zsize);
 
 			}
 			obj.tag = "INFISSO";
@@ -499,7 +495,7 @@ public partial class click : MonoBehaviour
 			}
 			//DIMENSIONAMENTO INFISSO
 			if (ParsePrwName (model).Contains ("resize")) {
-				obj.transform.localScale = new Vector3 (q, p, 1);
+				obj.transform.localScale = new Vector3 (xfinsize, yfinsize, 1);
 			} else {
 				float sign = Mathf.Sign(old.transform.GetChild (4).gameObject.transform.localScale.x);
 				obj.transform.localScale = new Vector3 (obj.transform.localScale.x*sign, obj.transform.localScale.y, obj.transform.localScale.z);
@@ -507,7 +503,7 @@ public partial class click : MonoBehaviour
 				obj.GetComponent<BoxCollider> ().size = new Vector3 (sizebox.x*sign, sizebox.y, sizebox.z);
 			}
 			obj.transform.parent = old.transform;
-			obj.transform.localPosition = new Vector3 (-m / 2 + r + q / 2, s, 0);
+			obj.transform.localPosition = new Vector3 (-xsize / 2 + finsx + xfinsize / 2, finbasso, 0);
 			obj.transform.localEulerAngles = old.transform.GetChild(4).gameObject.transform.localEulerAngles;
 			//ANIMAZIONE
 			JSONNode noder = JSON.Parse (GiveMeModelJson(model)["animation"].Value);
@@ -527,16 +523,16 @@ public partial class click : MonoBehaviour
 			}
 			DestroyImmediate (old.transform.GetChild (4).gameObject);
 			d.wdmodel = model;
-			d.yfinsize = p * 100;
-			d.xfinsize = q * 100;
-			d.finsx = r * 100;
-			d.finbasso = s * 100;
+			d.yfinsize = yfinsize * 100;
+			d.xfinsize = xfinsize * 100;
+			d.finsx = finsx * 100;
+			d.finbasso = finbasso * 100;
 			d.finrot = obj.transform.localEulerAngles;
 			d.finscale = obj.transform.localScale;
 			//CAMBIAMENTO MUNITA
-			d.xsize = m * 100;
-			d.ysize = o * 100;
-			d.zsize = n * 100;
+			d.xsize = xsize * 100;
+			d.ysize = ysize * 100;
+			d.zsize = zsize * 100;
 			MeshRenderer finmeshrender = old.GetComponent<MeshRenderer> ();
 			finmeshrender.enabled = true;
 			CreaWDWall (old, themat);
