@@ -22,23 +22,23 @@ public partial class click : MonoBehaviour {
 		}
 		
 		
-		float rotamat0 = Mathf.Sin((-themat[0].texrot) * Mathf.Deg2Rad);
-		float rotamat1 = Mathf.Cos((-themat[0].texrot) * Mathf.Deg2Rad); //cos
+		float rotsin0 = Mathf.Sin((-themat[0].texrot) * Mathf.Deg2Rad);
+		float rotcos0 = Mathf.Cos((-themat[0].texrot) * Mathf.Deg2Rad);
 		
-		float rotamat2 = Mathf.Sin((-themat[1].texrot) * Mathf.Deg2Rad);
-		float rotamat3 = Mathf.Cos((-themat[1].texrot) * Mathf.Deg2Rad); //cos
+		float rotsin1 = Mathf.Sin((-themat[1].texrot) * Mathf.Deg2Rad);
+		float rotcos1 = Mathf.Cos((-themat[1].texrot) * Mathf.Deg2Rad);
 		
-		float rotamat4 = Mathf.Sin((-themat[2].texrot) * Mathf.Deg2Rad);
-		float rotamat5 = Mathf.Cos((-themat[2].texrot) * Mathf.Deg2Rad); //cos
+		float rotsin2 = Mathf.Sin((-themat[2].texrot) * Mathf.Deg2Rad);
+		float rotcos2 = Mathf.Cos((-themat[2].texrot) * Mathf.Deg2Rad);
 		
-		float rotamat6 = Mathf.Sin((-themat[3].texrot) * Mathf.Deg2Rad);
-		float rotamat7 = Mathf.Cos((-themat[3].texrot) * Mathf.Deg2Rad); //cos
+		float rotsin3 = Mathf.Sin((-themat[3].texrot) * Mathf.Deg2Rad);
+		float rotcos3 = Mathf.Cos((-themat[3].texrot) * Mathf.Deg2Rad);
 		
-		float rotamat8 = Mathf.Sin((-themat[4].texrot) * Mathf.Deg2Rad);
-		float rotamat9 = Mathf.Cos((-themat[4].texrot) * Mathf.Deg2Rad); //cos
+		float rotsin4 = Mathf.Sin((-themat[4].texrot) * Mathf.Deg2Rad);
+		float rotcos4 = Mathf.Cos((-themat[4].texrot) * Mathf.Deg2Rad);
 		
-		float rotamat10 = Mathf.Sin((-themat[5].texrot) * Mathf.Deg2Rad);
-		float rotamat11 = Mathf.Cos((-themat[5].texrot) * Mathf.Deg2Rad); //cos
+		float rotsin5 = Mathf.Sin((-themat[5].texrot) * Mathf.Deg2Rad);
+		float rotcos5 = Mathf.Cos((-themat[5].texrot) * Mathf.Deg2Rad);
 		
 		
 		Vector2 txsize0 = themat[0].texsize / 100; //[texture_width_scale , texture_height_scale]
@@ -84,7 +84,7 @@ public partial class click : MonoBehaviour {
 		
 
 		//ruoto le uv del materiale
-		for(int k = 0;k < 12;k++){tex[k] = new Vector2((tex[k].x * rotamat1 - tex[k].y * rotamat0) / txsize0.x,(tex[k].x * rotamat0 + tex[k].y * rotamat1) / txsize0.y);}
+		for(int k = 0;k < 12;k++){tex[k] = new Vector2((tex[k].x * rotcos0 - tex[k].y * rotsin0) / txsize0.x,(tex[k].x * rotsin0 + tex[k].y * rotcos0) / txsize0.y);}
 		
 		
 
@@ -101,7 +101,7 @@ public partial class click : MonoBehaviour {
 		
 
 		//ruoto le uv del materiale
-		for(int k = 0;k < 12;k++){tex[k + 12] = new Vector2((tex[k + 12].x * rotamat3 - tex[k + 12].y * rotamat2) / txsize1.x , (tex[k + 12].x * rotamat2 + tex[k + 12].y * rotamat3) / txsize1.y);}
+		for(int k = 0;k < 12;k++){tex[k + 12] = new Vector2((tex[k + 12].x * rotcos1 - tex[k + 12].y * rotsin1) / txsize1.x , (tex[k + 12].x * rotsin1 + tex[k + 12].y * rotcos1) / txsize1.y);}
 		
 		
 		
@@ -115,7 +115,7 @@ public partial class click : MonoBehaviour {
 		
 
 		//ruoto le uv del materiale
-		for(int k = 0;k < 4;k++){tex[k + 24] = new Vector2((tex[k + 24].x * rotamat5 - tex[k + 24].y * rotamat4) / txsize2.x , (tex[k + 24].x * rotamat4 + tex[k + 24].y * rotamat5) / txsize2.y);}
+		for(int k = 0;k < 4;k++){tex[k + 24] = new Vector2((tex[k + 24].x * rotcos2 - tex[k + 24].y * rotsin2) / txsize2.x , (tex[k + 24].x * rotsin2 + tex[k + 24].y * rotcos2) / txsize2.y);}
 		
 		
 		
@@ -128,7 +128,7 @@ public partial class click : MonoBehaviour {
 		
 
 		//ruoto le uv del materiale
-		for(int k = 0;k < 4;k++){tex[k + 28] = new Vector2((tex[k + 28].x * rotamat7 - tex[k + 28].y * rotamat6) / txsize3.x ,(tex[k + 28].x * rotamat6 + tex[k + 28].y * rotamat7) / txsize3.y);}
+		for(int k = 0;k < 4;k++){tex[k + 28] = new Vector2((tex[k + 28].x * rotcos3 - tex[k + 28].y * rotsin3) / txsize3.x ,(tex[k + 28].x * rotsin3 + tex[k + 28].y * rotcos3) / txsize3.y);}
 		
 		
 		
@@ -143,7 +143,7 @@ public partial class click : MonoBehaviour {
 		
 		
 		//ruoto le uv del materiale
-		for(int k = 0;k < 8;k++){tex[k + 32] = new Vector2((tex[k + 32].x * rotamat9 - tex[k + 32].y * rotamat8) / txsize4.x , (tex[k + 32].x * rotamat8 + tex[k + 32].y * rotamat9) / txsize4.y);}
+		for(int k = 0;k < 8;k++){tex[k + 32] = new Vector2((tex[k + 32].x * rotcos4 - tex[k + 32].y * rotsin4) / txsize4.x , (tex[k + 32].x * rotsin4 + tex[k + 32].y * rotcos4) / txsize4.y);}
 		
 		
 		
@@ -161,7 +161,7 @@ public partial class click : MonoBehaviour {
 		
 		
 		//ruoto le uv del materiale
-		for(int k = 0;k < 16;k++){tex[k + 40] = new Vector2((tex[k + 40].x * rotamat1 - tex[k + 40].y * rotamat0) / txsize0.x , (tex[k + 40].x * rotamat0 + tex[k + 40].y * rotamat1) / txsize0.y);}
+		for(int k = 0;k < 16;k++){tex[k + 40] = new Vector2((tex[k + 40].x * rotcos0 - tex[k + 40].y * rotsin0) / txsize0.x , (tex[k + 40].x * rotsin0 + tex[k + 40].y * rotcos0) / txsize0.y);}
 		
 
 
@@ -187,7 +187,7 @@ public partial class click : MonoBehaviour {
 		tex[62] = new Vector2(sxfin / sx * sxtx, sztx);
 		tex[63] = new Vector2(0, sztx);
 		//ruoto le uv del materiale
-		for(int k = 0;k < 8;k++){tex[k + 56] = new Vector2((tex[k + 56].x * rotamat11 - tex[k + 56].y * rotamat10) / txsize5.x,(tex[k + 56].x * rotamat10 + tex[k + 56].y * rotamat11) / txsize5.y);}
+		for(int k = 0;k < 8;k++){tex[k + 56] = new Vector2((tex[k + 56].x * rotcos5 - tex[k + 56].y * rotsin5) / txsize5.x,(tex[k + 56].x * rotsin5 + tex[k + 56].y * rotcos5) / txsize5.y);}
 
 		
 		

@@ -16,17 +16,17 @@ public partial class click :  MonoBehaviour {
 	#region funzionimuri
 	public void Subdivide(GameObject oggetto, float raggiatura,float l, float h, float ws, mymat[] themat){
 		int q = Mathf.RoundToInt((Mathf.Abs(raggiatura) + 1) * 5 + (l) / 2);
-		float sucA = Mathf.Sin (-Mathf.PI * themat [0].texrot / 180f);
+		float sinA = Mathf.Sin (-Mathf.PI * themat [0].texrot / 180f);
 		float cosA = Mathf.Cos (-Mathf.PI * themat [0].texrot / 180f);
-		float sucB = Mathf.Sin (-Mathf.PI * themat [1].texrot / 180f);
+		float sinB = Mathf.Sin (-Mathf.PI * themat [1].texrot / 180f);
 		float cosB = Mathf.Cos (-Mathf.PI * themat [1].texrot / 180f);
-		float sucC = Mathf.Sin (-Mathf.PI * themat [2].texrot / 180f);
+		float sinC = Mathf.Sin (-Mathf.PI * themat [2].texrot / 180f);
 		float cosC = Mathf.Cos (-Mathf.PI * themat [2].texrot / 180f);
-		float sucD = Mathf.Sin (-Mathf.PI * themat [3].texrot / 180f);
+		float sinD = Mathf.Sin (-Mathf.PI * themat [3].texrot / 180f);
 		float cosD = Mathf.Cos (-Mathf.PI * themat [3].texrot / 180f);
-		float sucE = Mathf.Sin (-Mathf.PI * themat [4].texrot / 180f);
+		float sinE = Mathf.Sin (-Mathf.PI * themat [4].texrot / 180f);
 		float cosE = Mathf.Cos (-Mathf.PI * themat [4].texrot / 180f);
-		float sucF = Mathf.Sin (-Mathf.PI * themat [5].texrot / 180f);
+		float sinF = Mathf.Sin (-Mathf.PI * themat [5].texrot / 180f);
 		float cosF = Mathf.Cos (-Mathf.PI * themat [5].texrot / 180f);
 		Vector2 tsize1 = themat [0].texsize / 100;
 		Vector2 tsize2 = themat [1].texsize / 100;
@@ -49,7 +49,7 @@ public partial class click :  MonoBehaviour {
 		float wu = ws * walltile;
 
 
-		#region cazzo
+		#region mesh e materiali
 		Vector3[] vertices = new Vector3[(q-1)*8+24];
 		Vector2[] uvv = new Vector2[vertices.Length];
 
@@ -75,10 +75,10 @@ public partial class click :  MonoBehaviour {
 
 
 		for (int i = 0; i < 4; i++) {
-			uvv [i] = new Vector2 ((uvv [i].x * cosC - uvv [i].y * sucC)/tsize3.x, (uvv [i].x * sucC + uvv [i].y * cosC)/tsize3.y);
+			uvv [i] = new Vector2 ((uvv [i].x * cosC - uvv [i].y * sinC)/tsize3.x, (uvv [i].x * sinC + uvv [i].y * cosC)/tsize3.y);
 		}
 		for (int i = 4; i < 8; i++) {
-			uvv [i] = new Vector2 ((uvv [i].x * cosD - uvv [i].y * sucD)/tsize4.x, (uvv [i].x * sucD + uvv [i].y * cosD)/tsize4.y);
+			uvv [i] = new Vector2 ((uvv [i].x * cosD - uvv [i].y * sinD)/tsize4.x, (uvv [i].x * sinD + uvv [i].y * cosD)/tsize4.y);
 		}
 
 
@@ -105,14 +105,14 @@ public partial class click :  MonoBehaviour {
 			uvv[i+14+q*6] = new Vector2((1/(float)q*i/2)*lu, 0);
 			uvv[i+15+q*6] = new Vector2((1/(float)q*i/2)*lu, 1f*wu);
 
-			uvv[i+8] = new Vector2((uvv[i+8].x * cosA - uvv[i+8].y * sucA)/tsize1.x, (uvv[i+8].x * sucA + uvv[i+8].y * cosA)/tsize1.y);
-			uvv[i+10+q*2] = new Vector2((uvv[i+10+q*2].x * cosA - uvv[i+10+q*2].y * sucA)/tsize1.x, (uvv[i+10+q*2].x * sucA + uvv[i+10+q*2].y * cosA)/tsize1.y);
-			uvv[i+9] = new Vector2((uvv[i+9].x * cosB - uvv[i+9].y * sucB)/tsize2.x, (uvv[i+9].x * sucB + uvv[i+9].y * cosB)/tsize2.y);
-			uvv[i+11+q*2] = new Vector2((uvv[i+11+q*2].x * cosB - uvv[i+11+q*2].y * sucB)/tsize2.x, (uvv[i+11+q*2].x * sucB + uvv[i+11+q*2].y * cosB)/tsize2.y);
-			uvv[i+12+q*4] = new Vector2((uvv[i+12+q*4].x * cosE - uvv[i+12+q*4].y * sucE)/tsize5.x, (uvv[i+12+q*4].x * sucE + uvv[i+12+q*4].y * cosE)/tsize5.y);
-			uvv[i+13+q*4] = new Vector2((uvv[i+13+q*4].x * cosE - uvv[i+13+q*4].y * sucE)/tsize5.x, (uvv[i+13+q*4].x * sucE + uvv[i+13+q*4].y * cosE)/tsize5.y);
-			uvv[i+14+q*6] = new Vector2((uvv[i+14+q*6].x * cosF - uvv[i+14+q*6].y * sucF)/tsize6.x, (uvv[i+14+q*6].x * sucF + uvv[i+14+q*6].y * cosF)/tsize6.y);
-			uvv[i+15+q*6] = new Vector2((uvv[i+15+q*6].x * cosF - uvv[i+15+q*6].y * sucF)/tsize6.x, (uvv[i+15+q*6].x * sucF + uvv[i+15+q*6].y * cosF)/tsize6.y);
+			uvv[i+8] = new Vector2((uvv[i+8].x * cosA - uvv[i+8].y * sinA)/tsize1.x, (uvv[i+8].x * sinA + uvv[i+8].y * cosA)/tsize1.y);
+			uvv[i+10+q*2] = new Vector2((uvv[i+10+q*2].x * cosA - uvv[i+10+q*2].y * sinA)/tsize1.x, (uvv[i+10+q*2].x * sinA + uvv[i+10+q*2].y * cosA)/tsize1.y);
+			uvv[i+9] = new Vector2((uvv[i+9].x * cosB - uvv[i+9].y * sinB)/tsize2.x, (uvv[i+9].x * sinB + uvv[i+9].y * cosB)/tsize2.y);
+			uvv[i+11+q*2] = new Vector2((uvv[i+11+q*2].x * cosB - uvv[i+11+q*2].y * sinB)/tsize2.x, (uvv[i+11+q*2].x * sinB + uvv[i+11+q*2].y * cosB)/tsize2.y);
+			uvv[i+12+q*4] = new Vector2((uvv[i+12+q*4].x * cosE - uvv[i+12+q*4].y * sinE)/tsize5.x, (uvv[i+12+q*4].x * sinE + uvv[i+12+q*4].y * cosE)/tsize5.y);
+			uvv[i+13+q*4] = new Vector2((uvv[i+13+q*4].x * cosE - uvv[i+13+q*4].y * sinE)/tsize5.x, (uvv[i+13+q*4].x * sinE + uvv[i+13+q*4].y * cosE)/tsize5.y);
+			uvv[i+14+q*6] = new Vector2((uvv[i+14+q*6].x * cosF - uvv[i+14+q*6].y * sinF)/tsize6.x, (uvv[i+14+q*6].x * sinF + uvv[i+14+q*6].y * cosF)/tsize6.y);
+			uvv[i+15+q*6] = new Vector2((uvv[i+15+q*6].x * cosF - uvv[i+15+q*6].y * sinF)/tsize6.x, (uvv[i+15+q*6].x * sinF + uvv[i+15+q*6].y * cosF)/tsize6.y);
 		}
 
 		mesh.vertices = vertices;
