@@ -1330,7 +1330,7 @@ public partial class click : MonoBehaviour
 
                     if(GUI.Button(new Rect(0,prwsize*k,prwsize+24,prwsize),new GUIContent("",Variants[k]["title_"+lang].Value),StileVariants))
                     {
-                        tmpmat[currface].colore = (Color32)getcapcolor(Variants,k);
+                        tmpmat[currface].colore = getcapcolor(Variants,k);
                         tmpmat[currface].tex_diff = Variants[k]["tex"].Value;
                         tmpmat[currface].texrot = getcaprotation(Variants,k);
                         tmpmat[currface].texsize = getcapsize(Variants,k);

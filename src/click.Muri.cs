@@ -418,14 +418,14 @@ public partial class click : MonoBehaviour
 			finc = CreaWDWall (finc, themat);
 			//INSERIMENTO OGGETTO INFISSO
 			if (ParsePrwName (model) != "open_resize") {
-				obj = (GameObject)Instantiate(findinlibrary(model));
+				obj = Instantiate(findinlibrary(model));
 				obj.SetActive (true);
 				obj.AddComponent<BoxCollider> ();
 				Bounds b = CalcWDBounds (obj);
 				obj.GetComponent<BoxCollider> ().center = b.center;
 				obj.GetComponent<BoxCollider> ().size = b.size;
 			} else {
-				obj = (GameObject)Instantiate(Resources.Load<GameObject> ("open_resize"));
+				obj = Instantiate(Resources.Load<GameObject> ("open_resize"));
 				obj.AddComponent<BoxCollider> ();
 				obj.GetComponent<BoxCollider> ().center = new Vector3(0,0.5f,0);
 				obj.GetComponent<BoxCollider> ().size = new Vector3(1,1,dnew.zsize/100);
@@ -467,14 +467,14 @@ public partial class click : MonoBehaviour
 		} else {
 			//INSERIMENTO OGGETTO INFISSO
 			if (ParsePrwName (model) != "open_resize") {
-				obj = (GameObject)Instantiate(findinlibrary(model));
+				obj = Instantiate(findinlibrary(model));
 				obj.SetActive (true);
 				obj.AddComponent<BoxCollider> ();
 				Bounds b = CalcWDBounds (obj);
 				obj.GetComponent<BoxCollider> ().center = b.center;
 				obj.GetComponent<BoxCollider> ().size = b.size;
 			} else {
-				obj = (GameObject)Instantiate(Resources.Load<GameObject> ("open_resize"));
+				obj = Instantiate(Resources.Load<GameObject> ("open_resize"));
 				obj.AddComponent<BoxCollider> ();
 				obj.GetComponent<BoxCollider> ().center = new Vector3(0,0.5f,0);
 				obj.GetComponent<BoxCollider> ().size = new Vector3(1,1,zsize);

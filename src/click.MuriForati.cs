@@ -370,7 +370,7 @@ public partial class click : MonoBehaviour {
 
 
 
-			mats[k] = (Material)GameObject.Instantiate(WallMat);
+			mats[k] = GameObject.Instantiate(WallMat);
 
 			mats[k].color = themat[k].colore;
 
@@ -414,10 +414,10 @@ public partial class click : MonoBehaviour {
 		
 		
 		//aggiorno i collider
-		GameObject c0 = (wdwall.transform.GetChild(0) as Transform).gameObject; 
-		GameObject c1 = (wdwall.transform.GetChild(1) as Transform).gameObject;
-		GameObject c2 = (wdwall.transform.GetChild(2) as Transform).gameObject;
-		GameObject c3 = (wdwall.transform.GetChild(3) as Transform).gameObject;
+		GameObject c0 = wdwall.transform.GetChild(0).gameObject; 
+		GameObject c1 = wdwall.transform.GetChild(1).gameObject;
+		GameObject c2 = wdwall.transform.GetChild(2).gameObject;
+		GameObject c3 = wdwall.transform.GetChild(3).gameObject;
 		BoxCollider coll0 = c0.GetComponent<BoxCollider>();
 		BoxCollider coll1 = c1.GetComponent<BoxCollider>();
 		BoxCollider coll2 = c2.GetComponent<BoxCollider>();

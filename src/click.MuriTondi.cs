@@ -35,9 +35,9 @@ public partial class click :  MonoBehaviour {
 		Vector2 tsize5 = themat [4].texsize / 100;
 		Vector2 tsize6 = themat [5].texsize / 100;
 
-		MeshFilter filter = oggetto.GetComponent(typeof(MeshFilter)) as MeshFilter;
-		MeshRenderer rende = oggetto.GetComponent(typeof(MeshRenderer)) as MeshRenderer;
-		MeshCollider col = oggetto.GetComponent(typeof(MeshCollider)) as MeshCollider;
+		MeshFilter filter = oggetto.GetComponent<MeshFilter>();
+		MeshRenderer rende = oggetto.GetComponent<MeshRenderer>();
+		MeshCollider col = oggetto.GetComponent<MeshCollider>();
 
 		Mesh mesh = filter.mesh;
 
@@ -201,7 +201,7 @@ public partial class click :  MonoBehaviour {
 
 
 		for (int i = 0; i < 6; i++) {
-			matarr [i] = Instantiate (WallMat) as Material;
+			matarr [i] = Instantiate (WallMat);
 			matarr [i].color = themat [i].colore;
 			matarr [i].mainTexture = FindTexture (themat [i].tex_diff);
 			if (themat [i].colore.a / 255f == 0f) {
@@ -232,15 +232,15 @@ public partial class click :  MonoBehaviour {
 
 	public void Raggia(GameObject oggetto, float raggiatura){
 
-		MeshFilter filter = oggetto.GetComponent(typeof(MeshFilter)) as MeshFilter;
-		MeshCollider col = oggetto.GetComponent(typeof(MeshCollider)) as MeshCollider;
+		MeshFilter filter = oggetto.GetComponent<MeshFilter>();
+		MeshCollider col = oggetto.GetComponent<MeshCollider>();
 
 
 
 		float l = filter.mesh.bounds.size.x;
 		float s = filter.mesh.bounds.size.z;
 
-		Vector3[] vertices = (oggetto.GetComponent(typeof(MeshFilter)) as MeshFilter).mesh.vertices;
+		Vector3[] vertices = filter.mesh.vertices;
 		col.enabled = false;
 
 		int q = Mathf.RoundToInt((Mathf.Abs(raggiatura) + 1) * 5 + (l) / 2);

@@ -23,10 +23,10 @@ public partial class click : MonoBehaviour
 
         GameObject newobj = new GameObject(); newobj.name = nome; newobj.tag = tag; newobj.layer = layer;
         MeshRenderer meshRenderer = newobj.AddComponent<MeshRenderer>();
-        meshRenderer.receiveShadows = true; meshRenderer.GetComponent<Renderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
-        meshRenderer.GetComponent<Renderer>().reflectionProbeUsage = UnityEngine.Rendering.ReflectionProbeUsage.Off;
-        meshRenderer.GetComponent<Renderer>().lightProbeUsage = UnityEngine.Rendering.LightProbeUsage.Off;
-        meshRenderer.GetComponent<Renderer>().motionVectors = false;
+        meshRenderer.receiveShadows = true; meshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
+        meshRenderer.reflectionProbeUsage = UnityEngine.Rendering.ReflectionProbeUsage.Off;
+        meshRenderer.lightProbeUsage = UnityEngine.Rendering.LightProbeUsage.Off;
+        meshRenderer.motionVectors = false;
         MeshFilter meshFilter = newobj.AddComponent<MeshFilter>();
 
         Vector3[] newVertices = new Vector3[8];

@@ -26,11 +26,11 @@ public partial class click : MonoBehaviour {
             }
             if (currdata.tipo == "PAVIM" || currdata.tipo == "SOFFIT") {
                 currdata.drawquote = false;
-                currdata.mat[0].colore = (Color32)oggetto.GetComponent<Renderer>().materials[0].color;
+                currdata.mat[0].colore = oggetto.GetComponent<Renderer>().materials[0].color;
                 currdata.mat[0].tex_diff = oggetto.GetComponent<Renderer>().materials[0].mainTexture.name;
-                currdata.mat[1].colore = (Color32)oggetto.GetComponent<Renderer>().materials[1].color;
+                currdata.mat[1].colore = oggetto.GetComponent<Renderer>().materials[1].color;
                 currdata.mat[1].tex_diff = oggetto.GetComponent<Renderer>().materials[1].mainTexture.name;
-                currdata.mat[2].colore = (Color32)oggetto.GetComponent<Renderer>().materials[2].color;
+                currdata.mat[2].colore = oggetto.GetComponent<Renderer>().materials[2].color;
                 currdata.mat[2].tex_diff = oggetto.GetComponent<Renderer>().materials[2].mainTexture.name;
                 currdata.nome = oggetto.name;
             }

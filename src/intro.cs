@@ -34,7 +34,7 @@ public class intro : MonoBehaviour {
 	
 		if(skipintro == 0){
 			GUI.DrawTexture( new Rect(100,100,Screen.width-200,Screen.height-200), Resources.Load<Texture2D>("mytextures/overlay"), ScaleMode.ScaleToFit);
-			if(GUI.Button(new Rect(10,(int)(Screen.height-34),200,24),"Non mostrare più",vuoto)){
+			if(GUI.Button(new Rect(10,Screen.height-34,200,24),"Non mostrare più",vuoto)){
 				skipintro = 1;
 				PlayerPrefs.SetInt("skipintro", skipintro);
 				PlayerPrefs.Save();
