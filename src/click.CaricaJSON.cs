@@ -38,8 +38,7 @@ public partial class click : MonoBehaviour {
 				if(themat[c].tex_diff.Contains("u_")) {themat[c].texsize = new Vector2(elem["texsize"][c]["x"].AsFloat,elem["texsize"][c]["y"].AsFloat);}
 				else {themat[c].texsize=FindSizeTexture(themat[c].tex_diff);}
 			}
-			GameObject obj = null;
-			obj = CreaMuro(obj, elem["lungo"].AsFloat/100f, elem["alto"].AsFloat/100f, elem["spesso"].AsFloat/100f, themat, elem["xskew"].AsFloat, elem["zskew"].AsFloat);
+			GameObject obj = CreaMuro(null, elem["lungo"].AsFloat/100f, elem["alto"].AsFloat/100f, elem["spesso"].AsFloat/100f, themat, elem["xskew"].AsFloat, elem["zskew"].AsFloat);
 			obj.isStatic = true;
             obj.name="Muro_" + elem["id"].AsInt; obj.tag = "MURO"; obj.layer = 10;
 			data dati = obj.AddComponent<data>(); dati.mat=themat; dati.tipo="WALL"; dati.id=elem["id"].AsInt; dati.xsize=elem["lungo"].AsFloat; dati.ysize=elem["alto"].AsFloat; dati.zsize=elem["spesso"].AsFloat; dati.daterra=elem["daterra"].AsInt; dati.xskew=elem["xskew"].AsFloat; dati.zskew=elem["zskew"].AsFloat;
@@ -259,8 +258,7 @@ public partial class click : MonoBehaviour {
 			elem = loaddata[i];
 			JsonCurrItem = GiveMeModelJson(elem["resource"].Value);
 			if(JsonCurrItem != null) {
-				GameObject obj = null;
-				obj = Instantiate<GameObject>(findinlibrary(elem["resource"].Value));
+				GameObject obj = Instantiate<GameObject>(findinlibrary(elem["resource"].Value));
 				obj.isStatic = true;
 				obj.SetActive(true);
 				obj.tag = "ARREDO"; obj.layer = 11;

@@ -901,8 +901,8 @@ public partial class click : MonoBehaviour
                         for(int j = 0; j < filelist.Count; j++)
                         {
                             pnglist[j] = waiting;
-                            string req4 = "https://viewer.example/rest/services.php?m=preview&id=" + filelist[j]["id"].Value + (nocache ? "&rnd=" + UnityEngine.Random.value : string.Empty);
-                            WWW www = new WWW (req4);
+                            string url = "https://viewer.example/rest/services.php?m=preview&id=" + filelist[j]["id"].Value + (nocache ? "&rnd=" + UnityEngine.Random.value : string.Empty);
+                            WWW www = new WWW (url);
                             StartCoroutine(WaitForRequestPNG(www,j));
                         }
                     }

@@ -523,9 +523,6 @@ public partial class click : MonoBehaviour {
 			
 			//riuso la roundwall esistente
 			newwdwall = old;
-			MeshFilter newfilt = newwdwall.GetComponent<MeshFilter>();
-			MeshRenderer newrend = newwdwall.GetComponent<MeshRenderer>();
-			MeshCollider newcoll = newwdwall.GetComponent<MeshCollider>();
 			
 			
 			//aggiorno il component data della roundwall

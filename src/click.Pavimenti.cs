@@ -83,9 +83,7 @@ public partial class click : MonoBehaviour
         GameObject[] allInfissi = GameObject.FindGameObjectsWithTag("INFISSO"); //Find All infissi
         for (int o = 0; o < allInfissi.Length; o++) //Foreach infisso
         {
-            JSONNode def = new JSONNode();
-
-            def = GiveMeModelJson(allInfissi[o].name);
+            JSONNode def = GiveMeModelJson(allInfissi[o].name);
             if (def["collision"].Value == "M")
             {
                 MeshFilter[] childmeshfilters = allInfissi[o].GetComponentsInChildren<MeshFilter>(); //Collect all meshes of the infisso
@@ -790,8 +788,7 @@ public partial class click : MonoBehaviour
     {
         string url = "https://models.example/modelnew/" + modtoload + ".h3d" + (nocache ? "?rnd=" + UnityEngine.Random.value : string.Empty);
 
-        GameObject toload;
-        toload = findinlibrary(modtoload);
+        GameObject toload = findinlibrary(modtoload);
         //HO FINITO, CARICO IL RISULTATO
         if (toload == null)
         {
@@ -803,7 +800,6 @@ public partial class click : MonoBehaviour
                 byte[] bytes = download.bytes;
                 byte[] decompressed_data = DecompressFileLZMA(bytes);
 
-                toload = null;
                 toload = ReadMeshV1(decompressed_data);
                 toload.name = modtoload;
                 

@@ -35,8 +35,6 @@ public partial class click : MonoBehaviour {
                 currdata.nome = oggetto.name;
             }
             else {
-                float scalador = oggetto.transform.localScale.x;
-                scalador = 1;
                 if (currdata.obj_resizable == "1") {
                     Vector3 temp = oggetto.transform.lossyScale;
                     currdata.xsize = (temp.x) * 100;
@@ -46,7 +44,6 @@ public partial class click : MonoBehaviour {
 
                 if (oggetto.GetComponent<MeshFilter>() && currdata.obj_resizable != "1") {
                     Bounds box = oggetto.GetComponent<MeshFilter>().mesh.bounds;
-                    box = new Bounds(box.center, new Vector3(box.size.x * scalador, box.size.y * scalador, box.size.z * scalador));
                     currdata.xsize = Mathf.Round(box.size.x * 100 * 10) / 10;
                     currdata.ysize = Mathf.Round(box.size.y * 100 * 10) / 10;
                     currdata.zsize = Mathf.Round(box.size.z * 100 * 10) / 10;
@@ -79,7 +76,6 @@ public partial class click : MonoBehaviour {
             }
             if (oggetto.tag == "ZOCCOLINO") {
                 Bounds box = oggetto.GetComponent<MeshFilter>().mesh.bounds;
-                box = new Bounds(box.center, new Vector3(box.size.x, box.size.y, box.size.z));
                 currdata.ysize = Mathf.Round(box.size.y * 100 * 10) / 10;
                 currdata.zsize = Mathf.Round(box.size.z * 100 * 10) / 10;
                 currdata.posizione = oggetto.transform.localPosition;
