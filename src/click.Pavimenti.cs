@@ -262,8 +262,8 @@ public partial class click : MonoBehaviour
         float maxx = Mathf.Max(allx);
         float maxy = Mathf.Max(ally);
 
-        float widthy = maxx - minx;
-        float lengthy = maxy - miny;
+        float width = maxx - minx;
+        float length = maxy - miny;
         float uv_width = floortile;
         float uv_length = floortile;
 
@@ -423,8 +423,8 @@ public partial class click : MonoBehaviour
 
         floorobj.AddComponent<MeshCollider>();
         floorobj.AddComponent<data>();
-        floorobj.GetComponent<data>().xsize = widthy * 100;
-        floorobj.GetComponent<data>().zsize = lengthy * 100;
+        floorobj.GetComponent<data>().xsize = width * 100;
+        floorobj.GetComponent<data>().zsize = length * 100;
         floorobj.GetComponent<data>().ysize = height;
         floorobj.GetComponent<data>().id = tmpid;
         floorobj.GetComponent<data>().area = CalcArea(punti, false);
