@@ -26,7 +26,7 @@ public class InterazioniTests
 		v.Mouse(x, y, false);
 	}
 
-	// Job 12: the tutorial of the single tap mode, then skip
+	// The tutorial of the single tap mode, then skip
 	[Fact]
 	public void TutorialTocco_FinoAllaFine_PoiIlProgettoDiPrima()
 	{
@@ -83,7 +83,7 @@ public class InterazioniTests
 		}
 	}
 
-	// Job 13: double taps on the lamp, the door, the radio; a walk onto a teleport
+	// Double taps on the lamp, the door, the radio; a walk onto a teleport
 	[Fact]
 	public void Luce_Porta_Suono_Teletrasporto()
 	{

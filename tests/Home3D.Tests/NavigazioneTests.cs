@@ -29,7 +29,7 @@ public class NavigazioneTests
 		v.Tocca("doubletap");
 	}
 
-	// Job 11
+	// Double tap walks, a drag turns the view, the navigation panel sets the sticks
 	[Fact]
 	public void DoppioTocco_Trascinamento_Pannello_Joystick()
 	{
@@ -91,7 +91,7 @@ public class NavigazioneTests
 		}
 	}
 
-	// Job 16
+	// Cardboard without buttons: the gaze walks, the back button leaves VR
 	[Fact]
 	public void VR_Sguardo_Cammina_Indietro_Esce()
 	{
